@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows;
 using System.Data.OleDb;
 using System.Data;
-using ComptaMat.wbyb_fonction;
 
 namespace ComptaMat
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Data;
 using System.IO;
 using Restauration;
-using ExcelLibrairie;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.DirectoryServices;
-using _mod;
 using Restauration;
 using System.Data.SqlClient;
 using Excel = Microsoft.Office.Interop.Excel;      
@@ -986,5 +985,68 @@ namespace ComptaMat
         
 
 
+        #region Export Excel
+        /// <summary>
+        /// exporte les lignes de la table (les colonnes choisies, ou toutes) dans un nouveau classeur Excel
+        /// </summary>
+        public void Exporter_Exl(System.Data.DataTable mesData, bool avecEntete, string[] lesChoixCol = null)
+        {
+            try
+            {
+                int[] lesCol = lesChoixCol != null ? Array.ConvertAll(lesChoixCol, int.Parse) : new int[mesData.Columns.Count];
+                if (lesChoixCol == null) for (int c = 0; c < lesCol.Length; c++) lesCol[c] = c;
+                Excel.Application xlApp = new Excel.Application();
+                Excel.Workbook xlClasseur = xlApp.Workbooks.Add(Type.Missing);
+                Excel.Worksheet xlFeuille = (Excel.Worksheet)xlClasseur.Worksheets.get_Item(1);
+                int ligne = 1;
+                if (avecEntete)
+                {
+                    for (int c = 0; c < lesCol.Length; c++) xlFeuille.Cells[ligne, c + 1] = mesData.Columns[lesCol[c]].ColumnName;
+                    ligne++;
+                }
+                foreach (System.Data.DataRow dr in mesData.Rows)
+                {
+                    for (int c = 0; c < lesCol.Length; c++) xlFeuille.Cells[ligne, c + 1] = dr[lesCol[c]].ToString();
+                    ligne++;
+                }
+                xlApp.Visible = true;
+            }
+            catch (Exception er)
+            {
+                System.Windows.MessageBox.Show("Erreur : " + er.Message, "Compta Mat : Exportation données", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+            }
+        }
+
+        /// <summary>
+        /// exporte le titre et les lignes groupées de la liste (les colonnes choisies, ou toutes) dans un nouveau classeur Excel
+        /// </summary>
+        public void Exporter_ListBox(ListBox leListBox, Label leTitre, string[] lesChoixCol = null)
+        {
+            try
+            {
+                Excel.Application xlApp = new Excel.Application();
+                Excel.Workbook xlClasseur = xlApp.Workbooks.Add(Type.Missing);
+                Excel.Worksheet xlFeuille = (Excel.Worksheet)xlClasseur.Worksheets.get_Item(1);
+                xlFeuille.Cells[1, 1] = leTitre.Content == null ? "" : leTitre.Content.ToString();
+                int ligne = 2;
+                foreach (WrapPanel wpLigne in leListBox.Items)
+                {
+                    int[] lesCol = lesChoixCol != null ? Array.ConvertAll(lesChoixCol, int.Parse) : new int[wpLigne.Children.Count];
+                    if (lesChoixCol == null) for (int c = 0; c < lesCol.Length; c++) lesCol[c] = c;
+                    for (int c = 0; c < lesCol.Length && lesCol[c] < wpLigne.Children.Count; c++)
+                    {
+                        Label lbCellule = wpLigne.Children[lesCol[c]] as Label;
+                        xlFeuille.Cells[ligne, c + 1] = lbCellule == null || lbCellule.Content == null ? "" : lbCellule.Content.ToString();
+                    }
+                    ligne++;
+                }
+                xlApp.Visible = true;
+            }
+            catch (Exception er)
+            {
+                System.Windows.MessageBox.Show("Erreur : " + er.Message, "Compta Mat : Exportation données", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+            }
+        }
+        #endregion
     }
 }

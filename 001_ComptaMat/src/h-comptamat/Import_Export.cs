@@ -9,7 +9,7 @@ using System.Windows.Media;
 
 namespace ComptaMat
 {
-    public class Import_Export
+    public partial class Import_Export
     {
         public System.Windows.Documents.FlowDocument documentImpressionDataGrid(Image imgLogoS, string _titre, System.Data.DataTable mesData, List<int> lesChoixCol, int _codeDesi, bool isPaysage, Label lbBack)
         {

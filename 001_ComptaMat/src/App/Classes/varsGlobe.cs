@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 
 namespace ComptaMat
 {
@@ -130,5 +133,26 @@ namespace ComptaMat
         public static string _CmpteGerant = "";
         public static string _CmpteTransfert = "";
 
+        /// <summary>
+        /// charge une ligne de tb_Structure ou de tb_Config dans les champs de même nom précédés de '_' (oui/non en "1"/"0")
+        /// </summary>
+        public static void ChargerLigne(DataRow _dr)
+        {
+            foreach (DataColumn _col in _dr.Table.Columns)
+            {
+                System.Reflection.FieldInfo _champ = typeof(varsGlobe).GetField("_" + _col.ColumnName);
+                if (_champ == null || _champ.FieldType != typeof(string)) continue;
+                object _val = _dr[_col];
+                _champ.SetValue(null, _val is bool ? ((bool)_val ? "1" : "0") : _val is DateTime ? ((DateTime)_val).ToShortDateString() : _val.ToString());
+            }
+        }
+
+        /// <summary>
+        /// la ligne de tb_Config de l'exercice demandé, sinon la dernière
+        /// </summary>
+        public static DataRow LigneExercice(DataTable _config, string _exercice)
+        {
+            return _config.AsEnumerable().FirstOrDefault(r => r["Exercice"].ToString() == _exercice) ?? _config.AsEnumerable().LastOrDefault();
+        }
     }
 }

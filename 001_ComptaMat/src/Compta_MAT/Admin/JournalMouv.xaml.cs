@@ -12,8 +12,6 @@ using System.Data.OleDb;
 using System.Data;
 using System.Windows.Controls.Primitives;
 using System.Printing;
-using Calcul;
-using ToucheClavier;
 
 namespace ComptaMat
 {

@@ -7,7 +7,7 @@ using System.Windows.Media.Effects;
 
 namespace ComptaMat
 {
-    public class Import_Export
+    public partial class Import_Export
     {
 
 

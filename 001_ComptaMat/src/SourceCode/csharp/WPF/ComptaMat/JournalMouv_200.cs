@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Data.OleDb;
 using System.Data;
 using System.Globalization;
-using ComptaMat.lesClasses;
 
 namespace ComptaMat
 {
