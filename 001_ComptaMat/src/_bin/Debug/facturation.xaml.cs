@@ -659,6 +659,17 @@ namespace ComptaMat
             }
             catch (Exception ex) { MessageBox.Show(ex.Message, "Compta Mat : Modifiacation Facture ", MessageBoxButton.OK, MessageBoxImage.Error); }
         }
+
+        //============ click sur Button Imprimer : la facture affichée ===============
+        private void btImprimer_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                PrintDialog printDlg = new PrintDialog();
+                if (printDlg.ShowDialog() == true) printDlg.PrintVisual(spCorps, "IMPFACT_" + tbNumSortie.Text);
+            }
+            catch (Exception ex) { MessageBox.Show(ex.Message, "Compta Mat : Impression facture ", MessageBoxButton.OK, MessageBoxImage.Error); }
+        }
    
     }
 
