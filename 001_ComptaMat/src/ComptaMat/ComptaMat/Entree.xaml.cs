@@ -215,7 +215,7 @@ namespace ComptaMat
                 string _DureLivFournis = tbDureLivFournis.Text, _VenteFournis = "'" + tbVenteFournis.Text.Replace("'", "''") + "'", _TransitFournis = tbTransitFournis.Text, _MediateurFournis = "'" + cbMediateurFournis.Text.Replace("'", "''") + "'";
                 _DureLivFournis = string.IsNullOrEmpty(_DureLivFournis) ? "0" : NombreSql(_DureLivFournis);
                 _DateArivEntree = string.IsNullOrEmpty(_DateArivEntree) ? "null" : "'" + _DateArivEntree + "'";
-                _TransitFournis = string.IsNullOrEmpty(_TransitFournis) ? "0" : NombreSql(_TransitFournis);
+                _TransitFournis = "'" + _TransitFournis.Replace("'", "''") + "'";
                 _DateMouv = "'" + DateTime.Now + "'";
                 _TypeMouv = "'Entree'";
                 _NumMouv = _NumEntree;
