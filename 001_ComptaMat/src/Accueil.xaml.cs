@@ -11,9 +11,16 @@ namespace ComptaMat
         {
             InitializeComponent();
             lbNomUser.Content = lesPrivlege._nomUser;
+            btJournalMouv.IsEnabled = lesPrivlege._isAccesMouvement;
             btFacturation.IsEnabled = lesPrivlege._isAccesValeur;
             btRestauration.IsEnabled = lesPrivlege._isAccesConf;
             btConfigServeur.IsEnabled = lesPrivlege._isAccesConf;
+        }
+
+        private void btJournalMouv_Click(object sender, RoutedEventArgs e)
+        {
+            JournalMouv _form = new JournalMouv();
+            _form.Show();
         }
 
         private void btFacturation_Click(object sender, RoutedEventArgs e)

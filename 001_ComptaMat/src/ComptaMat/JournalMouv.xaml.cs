@@ -425,141 +425,129 @@ namespace ComptaMat
     /// </summary>
     public partial class JournalMouv : Window
     {
-
-
-        JournalMvtModel bdmouv = new JournalMvtModel();
-        List<Journalmouv> ListeMouvement = new List<Journalmouv>();
-        System.IO.StreamWriter tw = new System.IO.StreamWriter(@"..\Ressources\Journal_Mouvement.txt");
-        System.IO.StreamWriter x = new System.IO.StreamWriter(@"..\Ressources\x.txt");
-
-        public JournalMouv()
-        {
-            InitializeComponent();
-
-            this.Cursor = System.Windows.Input.Cursors.Wait;
-            dgMouv.ItemsSource = bdmouv;
-            List<string> ListeChampFiltre = new List<string> { "N° journal", "Aff. Commande", "Reference", "Nom client", "Quantité", "Majeur",
-                "Type Document", "Cle", "Operation", "Sens", "Date","Stk dispo","Valeur Dispo","Stk sortie","Valeur Sortie","Stk entrée","Valeur Entrée"};
-
-            List<string> ListeChampGroupe = new List<string> { "N° journal", "Aff. Commande", "Reference", "Nom client", "Quantité", "Majeur",
-                "Date", "Type Document", "Cle", "Operation", "Sens" };
-
-            ListeChampGroupe.Sort();
-            cbVariableGroupe1.ItemsSource = ListeChampGroupe;
-            List<string> copy = new List<string>(ListeChampGroupe);
-            copy.Insert(0, "");
-            cbVariableGroupe2.ItemsSource = copy;
-            
-            ListeChampFiltre.Sort();
-            cbVariableFiltre.ItemsSource = ListeChampFiltre;
-
-            this.Cursor = System.Windows.Input.Cursors.Arrow;
-
-         }
+        private StackPanel spMain, wpNomForm, wpAutre, wpImpression;
+        private WrapPanel wpHeader, wpBoutonH, wpCorpsRech, wpTotDispo, wpTotSortie, wpTotEntree, wpFooter, wpFiltre, wpBoutonB, wpChoixExport;
+        private Image imgLogoS;
+        private Microsoft.Windows.Controls.DataGrid dgMouv;
+        private Label lbDateJour, lbNomForm, lbTotStkDispo, lbTotValDispo, lbTotStkSortie, lbTotValSortie, lbTotStkEntree, lbTotValEntree, lbNbrEnrg,
+            lbImprimer, lbImpr, lbFiltre, lbvideGroupe, lbGroupe, lbGroupage, lbBack, lbxTitre;
+        private TextBox tbTotStkDispo, tbTotValDispo, tbTotStkSortie, tbTotValSortie, tbTotStkEntree, tbTotValEntree, tbValeurFiltre, tbTitreRapport;
+        private Button btChkEncode, btImpJournal, btImpFiche, btFiltrer, btMoins, btPlus, btGroupe, btEnregistrer, btRapport, btExpGroupage, btQuitGroupage,
+            btQuitChoixF, btSaveSelect, btImprimerSelect, lbVideXS, btValiderExport;
+        private CheckBox ckbChkEncode, ckbisStrict, ckbTous, ckbEntete, ckbPays;
+        private ComboBox cbVariableFiltre, cbVariableGroupe1, cbVariableGroupe2, cbSavedSelect;
+        private ListBox ltbGroupage, lstb_choix;
+        private Grid gGroupage;
+        private Border _blocListExport;
 
         public void InitializeComponent()
         {
+            Title = "Compta Mat : Journal des mouvements"; Width = 1100; Height = 760; WindowStartupLocation = WindowStartupLocation.CenterScreen;
             spMain = new StackPanel { Name = "spMain" };
-            imgLogoS = new Image { Name = "imgLogoS" };
+            imgLogoS = new Image { Name = "imgLogoS", Height = 60, Width = 120, HorizontalAlignment = HorizontalAlignment.Left };
             wpHeader = new WrapPanel { Name = "wpHeader" };
-            wpNomForm = new StackPanel { Name = "wpNomForm" };
-            lbDateJour = new Label { Name = "lbDateJour" };
-            lbNomForm = new Label { Name = "lbNomForm" };
+            wpNomForm = new StackPanel { Name = "wpNomForm", Width = 760 };
+            lbDateJour = new Label { Name = "lbDateJour", HorizontalContentAlignment = HorizontalAlignment.Right };
+            lbNomForm = new Label { Name = "lbNomForm", Content = "JOURNAL DES MOUVEMENTS", FontSize = 20, HorizontalContentAlignment = HorizontalAlignment.Center };
             wpBoutonH = new WrapPanel { Name = "wpBoutonH" };
             wpCorpsRech = new WrapPanel { Name = "wpCorpsRech" };
-            dgMouv = new Microsoft.Windows.Controls.DataGrid { Name = "dgMouv" };
+            dgMouv = new Microsoft.Windows.Controls.DataGrid { Name = "dgMouv", Height = 360, Width = 1070 };
             dgMouv.PreviewKeyUp += Window_PreviewKeyUp;
 
             wpTotDispo = new WrapPanel { Name = "wpTotDispo" };
-            lbTotStkDispo = new Label { Name = "lbTotStkDispo" };
-            tbTotStkDispo = new TextBox { Name = "tbTotStkDispo" };
-            lbTotValDispo = new Label { Name = "lbTotValDispo" };
-            tbTotValDispo = new TextBox { Name = "tbTotValDispo" };
+            lbTotStkDispo = new Label { Name = "lbTotStkDispo", Content = "Total quantité disponible :" };
+            tbTotStkDispo = new TextBox { Name = "tbTotStkDispo", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
+            lbTotValDispo = new Label { Name = "lbTotValDispo", Content = "Total valeur disponible :" };
+            tbTotValDispo = new TextBox { Name = "tbTotValDispo", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
 
             wpTotSortie = new WrapPanel { Name = "wpTotSortie" };
-            lbTotStkSortie = new Label { Name = "lbTotStkSortie" };
-            tbTotStkSortie = new TextBox { Name = "tbTotStkSortie" };
-            lbTotValSortie = new Label { Name = "lbTotValSortie" };
-            tbTotValSortie = new TextBox { Name = "tbTotValSortie" };
+            lbTotStkSortie = new Label { Name = "lbTotStkSortie", Content = "Total quantité sortie :" };
+            tbTotStkSortie = new TextBox { Name = "tbTotStkSortie", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
+            lbTotValSortie = new Label { Name = "lbTotValSortie", Content = "Total valeur sortie :" };
+            tbTotValSortie = new TextBox { Name = "tbTotValSortie", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
 
             wpTotEntree = new WrapPanel { Name = "wpTotEntree" };
-            lbTotStkEntree = new Label { Name = "lbTotStkEntree" };
-            tbTotStkEntree = new TextBox { Name = "tbTotStkEntree" };
-            lbTotValEntree = new Label { Name = "lbTotValEntree" };
-            tbTotValEntree = new TextBox { Name = "tbTotValEntree" };
+            lbTotStkEntree = new Label { Name = "lbTotStkEntree", Content = "Total quantité entrée :" };
+            tbTotStkEntree = new TextBox { Name = "tbTotStkEntree", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
+            lbTotValEntree = new Label { Name = "lbTotValEntree", Content = "Total valeur entrée :" };
+            tbTotValEntree = new TextBox { Name = "tbTotValEntree", Width = 120, IsReadOnly = true, HorizontalContentAlignment = HorizontalAlignment.Right };
 
             wpAutre = new StackPanel { Name = "wpAutre" };
-            lbNbrEnrg = new Label { Name = "lbNbrEnrg" };
-            btChkEncode = new Button { Name = "btChkEncode" };
+            lbNbrEnrg = new Label { Name = "lbNbrEnrg", Width = 200 };
+            btChkEncode = new Button { Name = "btChkEncode", Content = "Tous", Width = 90 };
             btChkEncode.Click += btChkEncode_Click;
-            ckbChkEncode = new CheckBox { Name = "ckbChkEncode" };
+            ckbChkEncode = new CheckBox { Name = "ckbChkEncode", Content = "Encodé" };
 
             wpImpression = new StackPanel { Name = "wpImpression" };
-            btImpJournal = new Button { Name = "btImpJournal" };
+            btImpJournal = new Button { Name = "btImpJournal", Content = "Imprimer", Width = 90 };
             btImpJournal.Click += btImpJournal_Click;
-            lbImprimer = new Label { Name = "lbImprimer" };
-            btImpFiche = new Button { Name = "btImpFiche" };
+            lbImprimer = new Label { Name = "lbImprimer", Content = "Journal", HorizontalContentAlignment = HorizontalAlignment.Center };
+            btImpFiche = new Button { Name = "btImpFiche", Content = "Imprimer", Width = 90 };
             btImpFiche.Click += btImpFiche_Click;
-            lbImpr = new Label { Name = "lbImpr" };
+            lbImpr = new Label { Name = "lbImpr", Content = "Fiches de stock", HorizontalContentAlignment = HorizontalAlignment.Center };
 
             wpFooter = new WrapPanel { Name = "wpFooter" };
             wpFiltre = new WrapPanel { Name = "wpFiltre" };
-            lbFiltre = new Label { Name = "lbFiltre" };
-            cbVariableFiltre = new ComboBox { Name = "cbVariableFiltre" };
+            lbFiltre = new Label { Name = "lbFiltre", Content = "Filtrer par :" };
+            cbVariableFiltre = new ComboBox { Name = "cbVariableFiltre", Width = 130 };
             cbVariableFiltre.GotFocus += cbVariableFiltre_GotFocus;
-            tbValeurFiltre = new TextBox { Name = "tbValeurFiltre" };
+            tbValeurFiltre = new TextBox { Name = "tbValeurFiltre", Width = 150 };
             tbValeurFiltre.PreviewKeyUp += tbValeurFiltre_PreviewKeyUp;
-            ckbisStrict = new CheckBox { Name = "ckbisStrict" };
-            btFiltrer = new Button { Name = "btFiltrer" };
+            ckbisStrict = new CheckBox { Name = "ckbisStrict", Content = "Strict", VerticalAlignment = VerticalAlignment.Center };
+            btFiltrer = new Button { Name = "btFiltrer", Content = "Filtrer", Width = 60 };
             btFiltrer.Click += btFiltrer_Click;
-            btMoins = new Button { Name = "btMoins" };
+            btMoins = new Button { Name = "btMoins", Content = "ET", Width = 30, Background = System.Windows.Media.Brushes.LightGray };
             btMoins.Click += btMoins_Click;
-            btPlus = new Button { Name = "btPlus" };
+            btPlus = new Button { Name = "btPlus", Content = "OU", Width = 30, Background = System.Windows.Media.Brushes.LightGray };
             btPlus.Click += btPlus_Click;
-            lbvideGroupe = new Label { Name = "lbvideGroupe" };
-            lbGroupe = new Label { Name = "lbGroupe" };
-            cbVariableGroupe1 = new ComboBox { Name = "cbVariableGroupe1" };
+            lbvideGroupe = new Label { Name = "lbvideGroupe", Width = 20 };
+            lbGroupe = new Label { Name = "lbGroupe", Content = "Grouper par :" };
+            cbVariableGroupe1 = new ComboBox { Name = "cbVariableGroupe1", Width = 120 };
             cbVariableGroupe1.GotFocus += cbVariableGroupe1_GotFocus;
-            cbVariableGroupe2 = new ComboBox { Name = "cbVariableGroupe2" };
+            cbVariableGroupe2 = new ComboBox { Name = "cbVariableGroupe2", Width = 120 };
             cbVariableGroupe2.GotFocus += cbVariableGroupe2_GotFocus;
-            btGroupe = new Button { Name = "btGroupe" };
+            btGroupe = new Button { Name = "btGroupe", Content = "Grouper", Width = 70 };
             btGroupe.Click += btGroupe_Click;
 
             wpBoutonB = new WrapPanel { Name = "wpBoutonB" };
-            btEnregistrer = new Button { Name = "btEnregistrer" };
+            btEnregistrer = new Button { Name = "btEnregistrer", Content = "Enregistrer", Width = 80 };
             btEnregistrer.Click += btEnregistrer_Click;
-            btRapport = new Button { Name = "btRapport" };
+            btRapport = new Button { Name = "btRapport", Content = "Rapport", Width = 80 };
             btRapport.Click += btRapport_Click;
 
-            gGroupage = new Grid { Name = "gGroupage" };
-            lbGroupage = new Label { Name = "lbGroupage" };
-            btExpGroupage = new Button { Name = "btExpGroupage" };
+            gGroupage = new Grid { Name = "gGroupage", Visibility = Visibility.Collapsed, Background = System.Windows.Media.Brushes.White };
+            lbGroupage = new Label { Name = "lbGroupage", FontSize = 14, HorizontalAlignment = HorizontalAlignment.Left };
+            btExpGroupage = new Button { Name = "btExpGroupage", Content = "Exporter", Width = 80, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 0, 85, 0) };
             btExpGroupage.Click += btExpGroupage_Click;
-            lbBack = new Label { Name = "lbBack" };
-            btQuitGroupage = new Button { Name = "btQuitGroupage" };
+            lbBack = new Label { Name = "lbBack", Width = 0, Background = System.Windows.Media.Brushes.WhiteSmoke };
+            btQuitGroupage = new Button { Name = "btQuitGroupage", Content = "Fermer", Width = 80, HorizontalAlignment = HorizontalAlignment.Right };
             btQuitGroupage.Click += btQuitGroupage_Click;
             ltbGroupage = new ListBox { Name = "ltbGroupage" };
+            gGroupage.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            gGroupage.RowDefinitions.Add(new RowDefinition());
+            Grid.SetRow(ltbGroupage, 1);
 
-            _blocListExport = new Border { Name = "_blocListExport" };
-            wpChoixExport = new WrapPanel { Name = "wpChoixExport" };
-            lbxTitre = new Label { Name = "lbxTitre" };
-            btQuitChoixF = new Button { Name = "btQuitChoixF" };
+            _blocListExport = new Border { Name = "_blocListExport", Visibility = Visibility.Collapsed, Width = 320, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Top,
+                Background = System.Windows.Media.Brushes.White, BorderBrush = System.Windows.Media.Brushes.Gray, BorderThickness = new Thickness(1) };
+            wpChoixExport = new WrapPanel { Name = "wpChoixExport", Width = 310 };
+            lbxTitre = new Label { Name = "lbxTitre", Content = "Choix des colonnes", Width = 270 };
+            btQuitChoixF = new Button { Name = "btQuitChoixF", Content = "X", Width = 30 };
             btQuitChoixF.Click += btQuitChoixF_Click;
-            ckbTous = new CheckBox { Name = "ckbTous" };
+            ckbTous = new CheckBox { Name = "ckbTous", Content = "Toutes", Margin = new Thickness(3) };
             ckbTous.Checked += ckb_Checked;
-            ckbEntete = new CheckBox { Name = "ckbEntete" };
-            ckbPays = new CheckBox { Name = "ckbPays" };
-            lstb_choix = new ListBox { Name = "lstb_choix" };
-            cbSavedSelect = new ComboBox { Name = "cbSavedSelect" };
+            ckbEntete = new CheckBox { Name = "ckbEntete", Content = "En-tête", Margin = new Thickness(3), IsChecked = true };
+            ckbPays = new CheckBox { Name = "ckbPays", Content = "Paysage", Margin = new Thickness(3) };
+            lstb_choix = new ListBox { Name = "lstb_choix", Width = 300, Height = 250, SelectionMode = SelectionMode.Extended };
+            cbSavedSelect = new ComboBox { Name = "cbSavedSelect", Width = 300, IsEditable = true };
             cbSavedSelect.LostFocus += cbSavedSelect_LostFocus;
             cbSavedSelect.SelectionChanged += cbSavedSelect_SelectionChanged;
-            tbTitreRapport = new TextBox { Name = "tbTitreRapport" };
-            btSaveSelect = new Button { Name = "btSaveSelect" };
+            tbTitreRapport = new TextBox { Name = "tbTitreRapport", Width = 300 };
+            btSaveSelect = new Button { Name = "btSaveSelect", Content = "Sauvegarder", Width = 100 };
             btSaveSelect.Click += btSaveSelect_Click;
-            btImprimerSelect = new Button { Name = "btImprimerSelect" };
+            btImprimerSelect = new Button { Name = "btImprimerSelect", Content = "Imprimer", Width = 100 };
             btImprimerSelect.Click += btImprimerSelect_Click;
-            lbVideXS = new Button { Name = "lbVideXS" };
-            btValiderExport = new Button { Name = "btValiderExport" };
+            lbVideXS = new Button { Name = "lbVideXS", Width = 10 };
+            btValiderExport = new Button { Name = "btValiderExport", Content = "Exporter", Width = 90 };
             btValiderExport.Click += btValiderExport_Click;
 
             wpNomForm.Children.Add(lbDateJour);
@@ -640,699 +628,13 @@ namespace ComptaMat
             spMain.Children.Add(imgLogoS);
             spMain.Children.Add(wpHeader);
             spMain.Children.Add(wpCorpsRech);
-            spMain.Children.Add(wpFooter);
-            spMain.Children.Add(gGroupage);
-            spMain.Children.Add(_blocListExport);
+            DockPanel.SetDock(wpFooter, Dock.Bottom);
+            Grid gCorps = new Grid();
+            gCorps.Children.Add(spMain);
+            gCorps.Children.Add(gGroupage);
+            gCorps.Children.Add(_blocListExport);
 
-            this.Content = spMain;
+            this.Content = new DockPanel { Children = { wpFooter, gCorps } };
         }
-        
-        private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Escape)
-            {
-                this.Hide();
-                this.Close();
-            }
-        }
-
-
-        private void cbVariableGroupe1_GotFocus(object sender, RoutedEventArgs e)
-        {
-            if (string.IsNullOrEmpty(tbTitreRapport.Text) && cbVariableGroupe1.SelectedItem != null)
-            {
-                tbTitreRapport.Text = cbVariableGroupe1.SelectedItem.ToString();
-            }
-        }
-
-        private void cbVariableGroupe2_GotFocus(object sender, RoutedEventArgs e)
-        {
-            string titre = tbTitreRapport.Text;
-        
-            if (tbTitreRapport.Text != null)
-            {
-                tbTitreRapport.Text = titre + " - " + cbVariableGroupe1.SelectedItem.ToString();
-            }
-           
-        }
-        private void cbVariableFiltre_GotFocus(object sender, RoutedEventArgs e)
-        {
-            tbValeurFiltre.Focus();
-        }
-        
-        
-
-
-        /*------- Contrôle d'Entree  et de Sortie pour Export ---------*/
-        /* ---- Export de la liste ---- Tout Exporter
-        */
-
-
-        private void ckb_Checked(object sender, RoutedEventArgs e)
-        {
-            tbTitreRapport.Text = "Journal mouvement";
-        }
-
-        private void btValiderExport_Click(object sender, RoutedEventArgs e)
-        {
-            if (ComptaMatCommun.FilePath == null)
-            {
-                MessageBox.Show("Selectionner un fichier Excel!");
-                return;
-            }
-
-
-            bdmouv.AjouteMouvAlasortie();
-            bdmouv.OrdreExcel();
-            System.Data.DataTable bdAED = new System.Data.DataTable();
-            int nbrLigne = 0;
-
-            var journauxFiltres = dgMouv.Items.Cast<Journalmouv>().ToList();
-
-            int? dernJournal = 0;
-            string colonneCDE = "";
-            if (ckbTous.IsChecked == true)
-            {
-                journauxFiltres = journauxFiltres.OrderBy(jour => jour.unjournal).ToList();
-                colonneCDE = "C";
-                foreach (Journalmouv jour in journauxFiltres)
-                {
-                    if (jour.unjournal != dernJournal)
-                    {
-                        nbrLigne++;
-                        dernJournal = jour.unjournal;
-                    }
-                }
-
-
-                bdAED = DonneeCmd(bdAED, nbrLigne);
-                ExporterListe(bdAED, true, colonneCDE);
-                return;
-            }
-
-
-            if (ckbEntete.IsChecked == false && ckbPays.IsChecked == false)
-            {
-                journauxFiltres = journauxFiltres.OrderBy(jour => jour.unjournal).ToList();
-                colonneCDE = "C";
-                foreach (Journalmouv jour in journauxFiltres)
-                {
-                    if (jour.unjournal != dernJournal)
-                    {
-                        nbrLigne++;
-                        dernJournal = jour.unjournal;
-                    }
-                }
-
-                bdAED = DonneeCmd(bdAED, nbrLigne);
-                ExporterListe(bdAED, true, colonneCDE);
-                return;
-            }
-            else if (ckbEntete.IsChecked == true)
-            {
-                var journauxFiltresEnt = journauxFiltres.Where(jour => jour.StkEntree != 0).OrderBy(jour => jour.unjournal).ToList();
-                colonneCDE = "CS";
-
-                dernJournal = 0;
-                foreach (Journalmouv jour in journauxFiltresEnt)
-                {
-                    if (jour.unjournal != dernJournal)
-                    {
-                        nbrLigne++;
-                        dernJournal = jour.unjournal;
-                    }
-                }
-
-                bdAED = DonneeCmdEnt(bdAED, nbrLigne);
-                ExporterListe(bdAED, false, colonneCDE);
-            }
-            else if (ckbPays.IsChecked == true)
-            {
-
-                var journauxFiltresSor = journauxFiltres.Where(jour => jour.StkSortie != 0).OrderBy(jour => jour.unjournal).ToList();
-                colonneCDE = "CR";
-                nbrLigne = journauxFiltresSor.Count();
-                foreach (Journalmouv jour in journauxFiltresSor)
-                {
-                    if (jour.unjournal != dernJournal)
-                    {
-                        nbrLigne++;
-                        dernJournal = jour.unjournal;
-                    }
-                }
-
-                bdAED = DonneeCmdSor(bdAED, nbrLigne);
-                ExporterListe(bdAED, false, colonneCDE);
-
-            }
-
-        }
-
-      
-
-
-
-        private System.Data.DataTable DonneeCmdEnt(System.Data.DataTable bdAED, int nbrLigneEnt)
-        {
-
-            var journauxFiltresEnt = dgMouv.Items.Cast<Journalmouv>().Where(jour => jour.StkEntree != 0).OrderBy(jour => jour.unjournal).ToList();
-
-            int i = 0;
-            int j = 0;
-
-            int dernJournal = 0;
-
-
-            if (bdAED.Rows.Count <= nbrLigneEnt)
-            {
-                foreach (Journalmouv jour in journauxFiltresEnt)
-                {
-
-
-                    while (jour.unjournal != dernJournal)
-                    {
-                        DataRow row = bdAED.NewRow();
-                        if (j == 0)
-                        {
-
-                            row[0] = "N° Journal";
-                            row[1] = jour.unjournal;
-                            j++;
-                        }
-                        else
-                        {
-                            row[0] = "N° Journal";
-                            row[1] = jour.unjournal;
-                        }
-                        if (dernJournal == 0)
-                        {
-                            dernJournal = (int)jour.unjournal;
-
-                            break;
-                        }
-                        else
-                        {
-                            dernJournal++;
-                            bdAED.Rows.Add(row);
-                        }
-
-
-                    }
-
-                    if (bdAED.Rows.Count != i + 2)
-                    {
-
-                        for (int c = bdAED.Rows.Count; c < i + 2; c++)
-                        {
-                            DataRow row = bdAED.NewRow();
-                            bdAED.Rows.Add(row);
-                            dernJournal++;
-                        }
-
-                    }
-
-                    //Entête
-                    bdAED.Rows[i]["E"] = "Date";
-                    jour.DateAff = jour.Date.Value.ToString("yyyyMMdd");
-                    bdAED.Rows[i]["F"] = jour.DateAff;
-                    bdAED.Rows[i]["R"] = "N° Client";
-                    var Client = bdmouv.FindDuClient(jour.AffCommande);
-                    bdAED.Rows[i]["S"] = Client.clinumcli;
-                    bdAED.Rows[i]["T"] = "Aff. Commande";
-                    bdAED.Rows[i]["U"] = jour.AffCommande;
-                    bdAED.Rows[i + 1]["I"] = "Identification";
-                    bdAED.Rows[i + 1]["J"] = "Réference";
-                    bdAED.Rows[i + 1]["K"] = "Quantité";
-                    bdAED.Rows[i + 1]["L"] = "PU";
-                    bdAED.Rows[i + 1]["M"] = "Total";
-                    bdAED.Rows[i + 1]["R"] = "Remise";
-                    bdAED.Rows[i + 1]["S"] = "Montant";
-
-
-                    //ENTREE DES LIGNES DE VALEUR
-                    bdAED.Rows[i + 1]["I"] = jour.Reference;
-                    bdAED.Rows[i + 1]["J"] = jour.Nomclient;
-                    bdAED.Rows[i + 1]["K"] = jour.StkEntree;
-                    var entree = bdmouv.FindLigneSorti(jour.Reference, jour.Transaction);
-                    double remise = 0d;
-
-                    if (entree != null)
-                    {
-
-                        if (entree.tauxremisesupp != 0)
-                        {
-                            remise = (1 - ((1 - (entree.tauxremisesupp / 100)) * (1 - (entree.tauxremise / 100))))*100;
-                        }
-                        else
-                        {
-                            remise = (double)entree.tauxremise;
-                        }
-                        bdAED.Rows[i + 1]["R"] = remise;
-                        bdAED.Rows[i + 1]["S"] = entree.mntht;
-                    }
-
-
-                    bdAED.Rows[i + 1]["L"] = jour.ValeurEntree / jour.StkEntree;
-                    bdAED.Rows[i + 1]["M"] = (jour.ValeurEntree / jour.StkEntree) * jour.StkEntree;
-
-
-                    dernJournal = (int)jour.unjournal;
-                    i++;
-
-                    if (bdAED.Rows.Count != i + 2)
-                    {
-
-                        if (dernJournal == 0) i++;
-
-                        for (int c = bdAED.Rows.Count; c != i + 2; c++)
-                        {
-                            DataRow row = bdAED.NewRow();
-                            bdAED.Rows.Add(row);
-                            dernJournal++;
-                        }
-
-                        i++;
-                    }
-                }
-            }
-
-            return bdAED;
-        }
-
-    private System.Data.DataTable DonneeCmdSor(System.Data.DataTable bdAED, int nbrLigneEnt)
-    {
-
-        var journauxFiltresEnt = dgMouv.Items.Cast<Journalmouv>().Where(jour => jour.StkSortie != 0).OrderBy(jour => jour.unjournal).ToList();
-
-        int i = 0;
-        int j = 0;
-
-        int dernJournal = 0;
-
-        if (bdAED.Rows.Count <= nbrLigneEnt)
-        {
-            foreach (Journalmouv jour in journauxFiltresEnt)
-            {
-
-
-                while (jour.unjournal != dernJournal)
-                {
-                    DataRow row = bdAED.NewRow();
-                    if (j == 0)
-                    {
-
-                        row[0] = "N° Journal";
-                        row[1] = jour.unjournal;
-                        j++;
-                    }
-                    else
-                    {
-                        row[0] = "N° Journal";
-                        row[1] = jour.unjournal;
-                    }
-                    if (dernJournal == 0)
-                    {
-                        dernJournal = (int)jour.unjournal;
-
-                        break;
-                    }
-                    else
-                    {
-                        dernJournal++;
-                        bdAED.Rows.Add(row);
-                    }
-
-
-                }
-
-                if (bdAED.Rows.Count != i + 2)
-                {
-
-                    for (int c = bdAED.Rows.Count; c < i + 2; c++)
-                    {
-                        DataRow row = bdAED.NewRow();
-                        bdAED.Rows.Add(row);
-                        dernJournal++;
-                    }
-
-                }
-
-                //Entête
-                bdAED.Rows[i]["E"] = "Date";
-                jour.DateAff = jour.Date.Value.ToString("yyyyMMdd");
-                bdAED.Rows[i]["F"] = jour.DateAff;
-                bdAED.Rows[i]["R"] = "N° Client";
-                var Client = bdmouv.FindDuClient(jour.AffCommande);
-                bdAED.Rows[i]["S"] = Client.clinumcli;
-                bdAED.Rows[i]["T"] = "Aff. Commande";
-                bdAED.Rows[i]["U"] = jour.AffCommande;
-                bdAED.Rows[i + 1]["I"] = "Identification";
-                bdAED.Rows[i + 1]["J"] = "Réference";
-                bdAED.Rows[i + 1]["K"] = "Quantité";
-                bdAED.Rows[i + 1]["L"] = "PU";
-                bdAED.Rows[i + 1]["M"] = "Total";
-                bdAED.Rows[i + 1]["S"] = "Montant";
-
-                //ENTREE DES LIGNES DE VALEUR
-                bdAED.Rows[i + 1]["I"] = jour.Reference;
-                bdAED.Rows[i + 1]["J"] = jour.Nomclient;
-                bdAED.Rows[i + 1]["K"] = jour.StkSortie;
-                var sortie = bdmouv.FindLigneSorti(jour.Reference, jour.Transaction);
-
-                if (sortie != null)
-                {
-                    bdAED.Rows[i + 1]["S"] = sortie.mntht*-1;
-                }
-
-
-                bdAED.Rows[i + 1]["L"] = jour.ValSortie / jour.StkSortie;
-                bdAED.Rows[i + 1]["M"] = (jour.ValSortie / jour.StkSortie) * jour.StkSortie*-1;
-
-
-                dernJournal = (int)jour.unjournal;
-                i++;
-
-                if (bdAED.Rows.Count != i + 2)
-                {
-
-                    if (dernJournal == 0) i++;
-
-                    for (int c = bdAED.Rows.Count; c != i + 2; c++)
-                    {
-                        DataRow row = bdAED.NewRow();
-                        bdAED.Rows.Add(row);
-                        dernJournal++;
-                    }
-
-                    i++;
-                }
-            }
-        }
-
-
-
-
-
-
-        return bdAED;
-    }
-
-
-         
-
-
-        
-
-
-        private void btEnregistrer_Click(object sender, RoutedEventArgs e)
-        {
-
-            charger_txtFileList(@"..\Ressources\Journal_Mouvement.txt");
-
-            MessageBox.Show("Fichier enregistré!!");
-
-            tw.Close();
-            x.Close();
-
-
-
-        }
-
-        private void tbValeurFiltre_PreviewKeyUp(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Enter)
-            {
-                Journalmouv mouv = new Journalmouv();
-                List<Journalmouv> FiltreListe = new List<Journalmouv>();
-
-                List<Journalmouv> relookListe = dgMouv.Items.OfType<Journalmouv>().ToList();
-
-                if (cbVariableFiltre.SelectedItem != null)
-                {
-                    mouv = Filtrer(relookListe, cbVariableFiltre.SelectedItem.ToString() ?? "", tbValeurFiltre.Text);
-
-                    if (mouv != null)
-                    {
-                        FiltreListe.Add(mouv);
-                        dgMouv.IsReadOnly = true;
-                        
-                    }
-                }
-                else
-                {
-                    MessageBox.Show("Aucune variable de filtre selectionnée", "Attention", MessageBoxButton.OK, MessageBoxImage.Warning);
-                }
-
-                //actualiser les totaux de la table sélectionnée
-                ActualCompta(FiltreListe);
-
-                dgMouv.IsReadOnly = true;
-
-
-            }
-        }
-
-        private void btFiltrer_Click(object sender, RoutedEventArgs e)
-        {
-            tbTotStkDispo.Clear();
-            tbTotStkEntree.Clear();
-            tbTotStkSortie.Clear();
-            tbTotValDispo.Clear();
-            tbTotValEntree.Clear();
-            tbTotValSortie.Clear();
-
-            var ListeEnCours = dgMouv.Items.Cast<Journalmouv>().ToList();
-
-
-            if (cbVariableFiltre.SelectedItem != null)
-            {
-                Journalmouv mouv = new Journalmouv();
-                List<Journalmouv> valeurJournalMouv = new List<Journalmouv>();
-
-                valeurJournalMouv.Add(mouv);
-                if (tbValeurFiltre.Text != "")
-                {
-                    List<Journalmouv> relookListe = dgMouv.Items.OfType<Journalmouv>().ToList();
-
-                    mouv = Filtrer(relookListe, cbVariableFiltre.SelectedItem.ToString() ?? "", tbValeurFiltre.Text);
-                    valeurJournalMouv.Clear();
-
-                    if (mouv != null)
-                    {
-                        valeurJournalMouv.Add(mouv);
-                    }
-                }
-
-
-
-                if (valeurJournalMouv.Count != 0)
-                {
-                    ActualCompta(valeurJournalMouv);
-                    dgMouv.ItemsSource = valeurJournalMouv;
-                    dgMouv.IsReadOnly = true;
-                }
-
-            }
-            else
-            {
-                MessageBox.Show("Aucune variable de filtre selectionnée", "Attention", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
-        }
-
-        private void btImprimerSelect_Click(object sender, RoutedEventArgs e)
-        {
-
-            if (tbTitreRapport.Text == "") tbTitreRapport.Text = "Rapport compta Matière";
-
-            var Journaux = dgMouv.Items.Cast<Journalmouv>().ToList();
-
-            if (ckbTous.IsChecked == true)
-            {
-
-                ExcelLibrairie.Journal_mouvement_Excel.impression_Journal_mvt(Journaux, tbTitreRapport.Text);
-
-
-            }
-            else if (ckbPays.IsChecked == true || ckbEntete.IsChecked == true)
-            {
-
-                if (ckbPays.IsChecked == true)
-
-                {
-
-                    ExcelLibrairie.Journal_mouvement_Excel.Journal_Mvt_Sortie(Journaux, tbTitreRapport.Text);
-
-
-                }
-
-                if (ckbEntete.IsChecked == true)
-                {
-                    ExcelLibrairie.Journal_mouvement_Excel.Journal_Mvt_Entree(Journaux, tbTitreRapport.Text);
-                }
-            }
-            else
-            {
-                MessageBox.Show("Selectionner Tous ou Entrée ou Sortie");
-            }
-
-
-        }
-
-        private void btSaveSelect_Click(object sender, RoutedEventArgs e)
-        {
-        }
-
-
-        private void charger_txtFileList(string fileName)
-        {
-            try
-            {
-
-                var dgView = dgMouv.Items.Cast<Journalmouv>().ToList();
-
-
-                foreach (Journalmouv maboucle in dgView)
-                {
-                    tw.WriteLine("Nouveau");
-                    tw.WriteLine("Unjournal;" + maboucle.unjournal);
-                    tw.WriteLine("Affcommande;" + maboucle.AffCommande);
-                    tw.WriteLine("Reference;" + maboucle.Reference);
-                    tw.WriteLine("Nomclient;" + maboucle.Nomclient);
-                    tw.WriteLine("Quantite;" + maboucle.Quantite);
-                    tw.WriteLine("Majeur;" + maboucle.Majeur);
-                    tw.WriteLine("Date;" + maboucle.Date);
-                    tw.WriteLine("Transaction;" + maboucle.Transaction);
-
-                }
-            }
-            catch
-            {
-                MessageBox.Show("Erreur pendant la lecture du fichier " + fileName,
-                    "Erreur", MessageBoxButton.OK);
-            }
-        }
-
-
-        public int NombreLigneAED()
-        {
-            int i = 0;
-            int dernJournal = 0;
-            foreach (Journalmouv jour in ListeMouvement)
-            {
-                if (jour.unjournal != dernJournal)
-                {
-                    i++;
-
-                    dernJournal = (int)jour.unjournal;
-                }
-            }
-            return i;
-        }
-
-
-
-
-
-
-
-        private void ActualCompta(List<Journalmouv> journalMouvement)
-        {
-
-            int QtStkDispo_serie, QtSortie_serie, QtEntree_serie;
-            double ValeurStkDispo_serie, ValeurSortie_serie, ValeurEnt_serie;
-            foreach (var mvt in journalMouvement)
-            {
-
-                QtStkDispo_serie = mvt.StkDispo is null ? 0 : (int)mvt.StkDispo;
-                QtSortie_serie = mvt.StkSortie is null ? 0 : (int)mvt.StkSortie;
-                QtEntree_serie = mvt.StkEntree is null ? 0 : (int)mvt.StkEntree;
-
-                ValeurStkDispo_serie = mvt.ValeurDispo is null ? 0 : (double)mvt.ValeurDispo;
-                ValeurSortie_serie = mvt.ValSortie is null ? 0 : (double)mvt.ValSortie;
-                ValeurEnt_serie = mvt.ValeurEntree is null ? 0 : (double)mvt.ValeurEntree;
-
-                ///Total des totaux
-                //Calcul des entrées dans la liste.              
-                tbTotStkEntree.Text = ((int.Parse(tbTotStkEntree.Text != "" ? tbTotStkEntree.Text : "0")) + (QtEntree_serie)).ToString();
-                tbTotValEntree.Text = ((Math.Round(double.Parse(tbTotValEntree.Text != "" ? tbTotValEntree.Text : "0"), 2)) + (Math.Round(ValeurEnt_serie, 2))).ToString("0.00");
-                //Calcul du Stock Dispo dans la liste.
-                tbTotStkDispo.Text = ((int.Parse(tbTotStkDispo.Text != "" ? tbTotStkDispo.Text : "0")) + QtStkDispo_serie).ToString();
-                tbTotValDispo.Text = ((Math.Round(double.Parse(tbTotValDispo.Text != "" ? tbTotValDispo.Text : "0"), 2)) + (Math.Round(ValeurStkDispo_serie, 2))).ToString("0.00");
-                //Calcul des sorties dans la liste.
-                tbTotStkSortie.Text = ((int.Parse(tbTotStkSortie.Text != "" ? tbTotStkSortie.Text : "0")) + QtSortie_serie).ToString();
-                tbTotValSortie.Text = ((Math.Round(double.Parse(tbTotValSortie.Text != "" ? tbTotValSortie.Text : "0"), 2)) + (Math.Round(ValeurSortie_serie, 2))).ToString("0.00");
-
-            }
-
-        }
-
-        private void PopuperListe(string sender)
-        {
-            if (sender == "")
-            {
-                MessageBox.Show("Console de filtrage par tableau!!!", "Accés limité", MessageBoxButton.OK);
-                return;
-            }
-            this.Cursor = Cursors.Wait;
-            switch (sender)
-            {
-                case "lbImpr":
-                    lbNomForm.Content = "Impression";
-                    btImpJournal.Visibility = Visibility.Hidden;
-                    btImpFiche.Visibility = Visibility.Visible;
-                    lbImpr.Visibility = Visibility.Visible;
-                    lbImprimer.Visibility = Visibility.Hidden;
-                    break;
-                case "lbImprimer":
-                    lbNomForm.Content = "Impression";
-                    btImpJournal.Visibility = Visibility.Visible;
-                    btImpFiche.Visibility = Visibility.Hidden;
-                    lbImpr.Visibility = Visibility.Hidden;
-                    lbImprimer.Visibility = Visibility.Visible;
-                    break;
-                default:
-                    break;
-            }
-            this.Cursor = Cursors.Arrow;
-        }
-
-       
-
-        private void btImpFiche_Click(object sender, RoutedEventArgs e)
-        {
-            PopuperListe(lbImpr.Name);
-        }
-        private void btImpJournal_Click(object sender, RoutedEventArgs e)
-        {
-            PopuperListe(lbImprimer.Name);
-        }
-
-
-        private void btPlus_Click(object sender, RoutedEventArgs e)
-        {
-            lbvideGroupe.Visibility = Visibility.Visible;
-            cbVariableGroupe1.Visibility = Visibility.Visible;
-            cbVariableGroupe2.Visibility = Visibility.Visible;
-            btGroupe.Visibility = Visibility.Visible;
-
-            cbVariableGroupe1.SelectedIndex = 2;
-            cbVariableGroupe2.SelectedIndex = 5;
-        }
-
-        private void btMoins_Click(object sender, RoutedEventArgs e)
-        {
-            lbvideGroupe.Visibility = Visibility.Hidden;
-            cbVariableGroupe1.Visibility = Visibility.Hidden;
-            cbVariableGroupe2.Visibility = Visibility.Hidden;
-            btGroupe.Visibility = Visibility.Hidden;
-
-        }
-
-        private void btQuitChoixF_Click(object sender, RoutedEventArgs e)
-        {
-            _blocListExport.Visibility = Visibility.Hidden;
-        }
-
-        
     }
 }

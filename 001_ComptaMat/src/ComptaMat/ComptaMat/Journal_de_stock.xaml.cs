@@ -27,8 +27,11 @@ namespace ComptaMat
                 _agrega1 = _agrega1 == "Type" ? "Type mouvement" : _agrega1;
                 _agrega1 = _agrega1.Contains("énéf") ? "Code Bénéf" : _agrega1;
                 _agrega1 = _agrega1.Contains("ournis") ? "Code Fournis" : _agrega1;
-                var orderQuery = from _agr in mesMouvDispo.AsEnumerable().OrderBy(_agr => _agr.Field<object>(_agrega1))
-                                 group _agr by _agr.Field<object>(_agrega1) into _rsul
+                _agrega2 = string.IsNullOrEmpty(_agrega2) ? _agrega1 : _agrega2.ToLower().Contains("matière") ? "Code" : _agrega2 == "Type" ? "Type mouvement"
+                    : _agrega2.Contains("énéf") ? "Code Bénéf" : _agrega2.Contains("ournis") ? "Code Fournis" : _agrega2;
+                var orderQuery = from _agr in mesMouvDispo.AsEnumerable().OrderBy(_agr => _agr.Field<object>(_agrega1 == "Date" ? "Date mouvement" : _agrega1))
+                                     .ThenBy(_agr => _agr.Field<object>(_agrega2 == "Date" ? "Date mouvement" : _agrega2))
+                                 group _agr by new { v1 = _agr.Field<object>(_agrega1), v2 = _agr.Field<object>(_agrega2) } into _rsul
                                  select new
                                  {
                                      Exercice = _rsul.ElementAt(0)["Exercice"],

@@ -149,7 +149,7 @@ namespace ComptaMat
                 {
                     cbVariableGroupe1.Items.Add("Exercice");
                     cbVariableGroupe1.Items.Add("Semestre");
-                    cbVariableGroupe1.Items.Add("Trimeste");
+                    cbVariableGroupe1.Items.Add("Trimestre");
                     cbVariableGroupe1.Items.Add("Mois");
                     cbVariableGroupe1.Items.Add("Date");
                     cbVariableGroupe1.Items.Add("Type");
