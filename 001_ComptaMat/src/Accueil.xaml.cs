@@ -19,6 +19,7 @@ namespace ComptaMat
             btCommande.IsEnabled = lesPrivlege._isAccesBCMD;
             btEntree.IsEnabled = lesPrivlege._isAccesEntre;
             btSortie.IsEnabled = lesPrivlege._isAccesSortie;
+            btJournalMouv.IsEnabled = lesPrivlege._isAccesMouvement;
             btFacturation.IsEnabled = lesPrivlege._isAccesValeur;
             btRestauration.IsEnabled = lesPrivlege._isAccesConf;
             btConfigServeur.IsEnabled = lesPrivlege._isAccesConf;
@@ -69,6 +70,12 @@ namespace ComptaMat
         private void btSortie_Click(object sender, RoutedEventArgs e)
         {
             Sortie _form = new Sortie();
+            _form.Show();
+        }
+
+        private void btJournalMouv_Click(object sender, RoutedEventArgs e)
+        {
+            JournalMouv _form = new JournalMouv();
             _form.Show();
         }
 
