@@ -1,10 +1,14 @@
+using System;
+using System.Data.OleDb;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows;
 
 namespace ComptaMat
 {
     /// <summary>
-    /// Logique d'interaction pour App.xaml : lecture de la connexion, puis connexion de l'utilisateur
+    /// Logique d'interaction pour App.xaml : lecture de la connexion, création de la base au premier démarrage, puis connexion de l'utilisateur
     /// </summary>
     public partial class App : Application
     {
@@ -16,8 +20,40 @@ namespace ComptaMat
                 ConnexionDATA.SetDataToXML();
                 return;
             }
+            if (!File.Exists(ConnexionDATA._dirPath + "\\bdzsk") && !CreerBase()) return;
             Connexion _form = new Connexion();
             _form.Show();
+        }
+
+        /// <summary>
+        /// crée la base bdzsk avec la chaîne de connexion (ADOX) et y exécute bdzsk.sql : les tables et les lignes de départ
+        /// </summary>
+        private bool CreerBase()
+        {
+            try
+            {
+                Type _typeCatalog = Type.GetTypeFromProgID("ADOX.Catalog", true);
+                object _catalog = Activator.CreateInstance(_typeCatalog);
+                _typeCatalog.InvokeMember("Create", BindingFlags.InvokeMethod, null, _catalog, new object[] { ConnexionDATA._stringCon });
+                object _connexion = _typeCatalog.InvokeMember("ActiveConnection", BindingFlags.GetProperty, null, _catalog, null);
+                _connexion.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, _connexion, null);
+                Marshal.ReleaseComObject(_connexion); Marshal.ReleaseComObject(_catalog);
+
+                string _script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bdzsk.sql"));
+                using (OleDbConnection Conn = new OleDbConnection(ConnexionDATA._stringCon))
+                {
+                    Conn.Open();
+                    foreach (string _instruction in new lesFonctions().InstructionsScript(_script, DateTime.Today.Year.ToString()))
+                        new OleDbCommand(_instruction, Conn).ExecuteNonQuery();
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message + "\nLa base de données " + ConnexionDATA._dirPath + "\\bdzsk n'a pas pu être créée.", "Compta Mat : Création de la base de données", MessageBoxButton.OK, MessageBoxImage.Hand);
+                Shutdown();
+                return false;
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
@@ -106,6 +107,23 @@ namespace ComptaMat
             string _chiffres = _code.Substring(_prefixe.Length);
             long _num = _chiffres.Length > 0 ? long.Parse(_chiffres) : 0;
             return _prefixe + (_num + 1).ToString(new string('0', Math.Max(_chiffres.Length, 1)));
+        }
+
+        /// <summary>
+        /// instructions d'un script SQL (bdzsk.sql) : chacune finit par ';' en fin de ligne, les lignes vides et '--' sont ignorées, {EXERCICE} devient l'exercice
+        /// </summary>
+        public List<string> InstructionsScript(string _script, string _exercice)
+        {
+            List<string> _instructions = new List<string>();
+            string _encours = "";
+            foreach (string _ligne in (_script ?? "").Replace("{EXERCICE}", _exercice).Split('\n'))
+            {
+                string _texte = _ligne.Trim();
+                if (_texte == "" || _texte.StartsWith("--")) continue;
+                _encours += (_encours == "" ? "" : " ") + _texte;
+                if (_texte.EndsWith(";")) { _instructions.Add(_encours.TrimEnd(';')); _encours = ""; }
+            }
+            return _instructions;
         }
     }
 }
