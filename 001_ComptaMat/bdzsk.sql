@@ -122,7 +122,7 @@ CREATE TABLE tb_LigneEntree (NumControle COUNTER PRIMARY KEY, NumEntree TEXT(50)
   NumLotMat TEXT(255), DateFabMat DATETIME, DatePerMat DATETIME, RefMat TEXT(255), ClasseMat TEXT(255), CatgMat TEXT(255),
   SousCatgMat TEXT(255), DescripMat TEXT(255), NatureMat TEXT(255), FormeMat TEXT(255), CondiMat TEXT(255), PositionMat TEXT(255),
   TypeMat TEXT(255), NomDepot TEXT(255), QTCmdMat DOUBLE, QTDispoMat DOUBLE, PrixUnitaireMat DOUBLE, TotalHTMat DOUBLE,
-  TVAMat DOUBLE, ValTVAMat DOUBLE, RemiseMat DOUBLE, ValRemiseMat DOUBLE, TotalTTCMat DOUBLE, ObsLigneEntreeMat MEMO);
+  TVAMat DOUBLE, ValTVAMat DOUBLE, RemiseMat SINGLE, ValRemiseMat DOUBLE, TotalTTCMat DOUBLE, ObsLigneEntreeMat MEMO);
 
 CREATE TABLE tb_Sortie (NumControle COUNTER PRIMARY KEY, NumSortie TEXT(50), TypeOp TEXT(255), DateSortie DATETIME,
   TotalHT DOUBLE, BaseTVA DOUBLE, TVA DOUBLE, ValTVA DOUBLE, BaseBIC DOUBLE, BIC DOUBLE, ValBIC DOUBLE, RemiseGen DOUBLE,
@@ -137,14 +137,14 @@ CREATE TABLE tb_LigneSortie (NumControle COUNTER PRIMARY KEY, NumSortie TEXT(50)
   NumLotMat TEXT(255), DateFabMat DATETIME, DatePerMat DATETIME, RefMat TEXT(255), ClasseMat TEXT(255), CatgMat TEXT(255),
   SousCatgMat TEXT(255), DescripMat TEXT(255), NatureMat TEXT(255), FormeMat TEXT(255), CondiMat TEXT(255), PositionMat TEXT(255),
   TypeMat TEXT(255), NomDepot TEXT(255), QTCmdMat DOUBLE, QTDispoMat DOUBLE, PrixUnitaireMat DOUBLE, TotalHTMat DOUBLE,
-  TVAMat DOUBLE, ValTVAMat DOUBLE, RemiseMat DOUBLE, ValRemiseMat DOUBLE, TotalTTCMat DOUBLE, ObsLigneSortieMat MEMO);
+  TVAMat DOUBLE, ValTVAMat DOUBLE, RemiseMat SINGLE, ValRemiseMat DOUBLE, TotalTTCMat DOUBLE, ObsLigneSortieMat MEMO);
 
 CREATE TABLE tb_JournalMouvement (NumControle COUNTER PRIMARY KEY, Exercice TEXT(10), Semestre TEXT(10), Trimestre TEXT(10),
   Periode TEXT(10), DateMouv DATETIME, TypeMouv TEXT(255), NumMouv TEXT(50), NumPieceJustif TEXT(255),
   CodeFournis TEXT(50), NomFournis TEXT(255), CodeBenef TEXT(50), NomBenef TEXT(255), Intermediaire TEXT(255),
   ClasseMat TEXT(255), CatgMat TEXT(255), SousCatgMat TEXT(255), CodeMat TEXT(50), RefMat TEXT(255), DescripMat TEXT(255),
   NatureMat TEXT(255), FormeMat TEXT(255), CondiMat TEXT(255), PositionMat TEXT(255), TypeMat TEXT(255), NumLotMat TEXT(255),
-  NomDepot TEXT(255), QTCmdEntreeMat DOUBLE, QTCmdSortieMat DOUBLE, QTDispoMat DOUBLE, PrixUnitaireMat DOUBLE, RemiseMat DOUBLE,
+  NomDepot TEXT(255), QTCmdEntreeMat DOUBLE, QTCmdSortieMat DOUBLE, QTDispoMat DOUBLE, PrixUnitaireMat DOUBLE, RemiseMat SINGLE,
   ValRemiseMat DOUBLE, TotalHTEntreeMat DOUBLE, TotalHTSortieMat DOUBLE, TVAMat DOUBLE, ValTVAMat DOUBLE,
   TotalTTCEntreeMat DOUBLE, TotalTTCSortieMat DOUBLE, ObsLigneMouvMat MEMO, isMouvEncode YESNO, MvjAjouterPar TEXT(255));
 
