@@ -602,6 +602,7 @@ namespace ComptaMat
                 cd_manip.ExecuteNonQuery();
                 _transact.Commit();
                 Conn.Close();
+                codeModif = "";
                 ChargerEntree();
             }
             catch (Exception e)
@@ -1170,8 +1171,7 @@ namespace ComptaMat
                     {
                         wpItem = item as WrapPanel;
                         tbMotant = wpItem.Children[8] as TextBox;
-                        tbMotant.Text = string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", "");
-                        _montTotalHT += double.Parse(tbMotant.Text);
+                        _montTotalHT += double.Parse(string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", ""));
                     }
                 }
                 lbTotalHT.Content = _montTotalHT.ToString(_getFonct.format(_montTotalHT.ToString(), _decimal));

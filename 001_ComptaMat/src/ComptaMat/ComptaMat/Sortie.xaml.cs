@@ -691,6 +691,7 @@ namespace ComptaMat
                     varsGlobe._NbrCredit = laManip == "I" ? varsGlobe._NbrCredit - 5 : varsGlobe._NbrCredit - 2;
                 }
 
+                codeModif = "";
                 ChargerSortie();
             }
             catch (Exception ex)
@@ -1273,8 +1274,7 @@ namespace ComptaMat
                     {
                         wpItem = item as WrapPanel;
                         tbMotant = wpItem.Children[8] as TextBox;
-                        tbMotant.Text = String.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", "");
-                        _montTotalHT += double.Parse(tbMotant.Text);
+                        _montTotalHT += double.Parse(String.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", ""));
                     }
                 }
                 lbTotalHT.Content = _montTotalHT.ToString(_getFonct.format(_montTotalHT.ToString(), _decimal));

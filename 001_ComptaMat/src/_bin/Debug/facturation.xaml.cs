@@ -199,8 +199,7 @@ namespace ComptaMat
                 {
                     wpItem = (WrapPanel)wp;
                     tbMotant = (TextBox)wpItem.Children[6];
-                    tbMotant.Text = string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", "");
-                    _montTotalHT += double.Parse(tbMotant.Text);
+                    _montTotalHT += double.Parse(string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", ""));
                 }
                 _montTVA = _montTotalHT * _TVA / 100;
                 _montTVA = _decimal > 0 ? _montTVA : _getFonct.double_to_int(_montTVA);

@@ -1662,8 +1662,7 @@ namespace ComptaMat
                     {
                         wpItem = item as WrapPanel;
                         tbMotant = wpItem.Children[6] as TextBox;
-                        tbMotant.Text = string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", "");
-                        _montTotalHT += double.Parse(tbMotant.Text);
+                        _montTotalHT += double.Parse(string.IsNullOrEmpty(tbMotant.Text) ? "0" : tbMotant.Text.Replace(" ", ""));
                     }
                         _montTotalHT = _decimal > 0 ? _montTotalHT : _getFonct.double_to_int(_montTotalHT);
                 }
