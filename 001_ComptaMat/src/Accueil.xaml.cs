@@ -1,3 +1,4 @@
+using System.Data.OleDb;
 using System.Windows;
 
 namespace ComptaMat
@@ -87,6 +88,7 @@ namespace ComptaMat
 
         private void btRestauration_Click(object sender, RoutedEventArgs e)
         {
+            OleDbConnection.ReleaseObjectPool(); // le pool OleDb garde bdzsk ouverte : la libérer avant de la remplacer
             Restauration.Window1 _form = new Restauration.Window1(ConnexionDATA._dirPath + "\\Backup");
             _form.Show();
         }

@@ -7,10 +7,10 @@ namespace Restauration
     /// </summary>
     public partial class App : Application
     {
-        // lancé avec un dossier de backups en argument : Window1 liste ce dossier
+        // lancé avec un dossier de backups en argument (<dirpath>\Backup) : Window1 liste ce dossier, sinon une liste vide
         protected override void OnStartup(StartupEventArgs e)
         {
-            if (e.Args.Length > 0) { StartupUri = null; new Window1(e.Args[0]).Show(); }
+            (e.Args.Length > 0 ? new Window1(e.Args[0]) : new Window1()).Show();
             base.OnStartup(e);
         }
     }
