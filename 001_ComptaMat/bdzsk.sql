@@ -43,6 +43,7 @@ CREATE TABLE tb_Rapport (NomRapport TEXT(255), TitreRapport TEXT(255), ChampsRap
 CREATE TABLE tb_Fournisseur (CodeFournis TEXT(50), DateCreaFournis DATETIME, NomFournis TEXT(255), TypeFournis TEXT(255),
   GenreFournis TEXT(255), StatutFournis TEXT(255), RaisonSocialFournis TEXT(255), PhotoFournis TEXT(255), DescripFournis TEXT(255),
   BPFournis TEXT(255), VilleFournis TEXT(255), PaysFournis TEXT(255), AdresseLocalFournis TEXT(255),
+  AdresseLivFournis TEXT(255), AdresseFactFournis TEXT(255),
   Tel1Fournis TEXT(255), Tel2Fournis TEXT(255), FaxFournis TEXT(255), GSMFournis TEXT(255), EmailFournis TEXT(255),
   ReseauFournis TEXT(255), WebFournis TEXT(255), ResponsableFournis TEXT(255), ContactRespFournis TEXT(255),
   VenteFournis TEXT(255), ContactVenteFournis TEXT(255), TransitFournis TEXT(255), ContactTransitFournis TEXT(255),
@@ -161,7 +162,8 @@ INSERT INTO tb_Config (Exercice, DureeExo, DebutExo, FinExo, Devise, PrecisionDe
 -- Pas de crédit : le contrôle du crédit reste en vigueur
 INSERT INTO tb_galdevelLicence (NumControle, Credit) VALUES ('galdevel', 0);
 
--- Administrateur : identifiant admin, mot de passe initial admin (MD5 comme Paramétrage l'enregistre), à changer dans Paramétrage
+-- Administrateur : identifiant admin, mot de passe initial admin (MD5 comme Paramétrage l'enregistre), à changer dans Paramétrage ;
+-- il approuve comme gestionnaire (isApprouv2Doc) : Paramétrage n'enregistre qu'une des deux approbations 2 et 3
 INSERT INTO tb_Users (NomUtilisateur, LoginUtilisateur, thePasseWord, isAccesConf, isAccesPriv, isAccesAjout,
   isAccesModif, isAccesEntre, isAccesSortie, isAccesMatiere, isAccesMouvement, isAccesBenef, isAccesFournisseur, isAccesBCMD,
   isAccesBesion, isAccesPV, isAccesDepouillement, isAccesValeur, isAccesLocal, isAccesStock, isAccesHistorique, isRevizDoc,
@@ -169,4 +171,4 @@ INSERT INTO tb_Users (NomUtilisateur, LoginUtilisateur, thePasseWord, isAccesCon
   VALUES ('Administrateur', 'admin', '21232F297A57A5A743894A0E4A801FC3', True, True, True,
   True, True, True, True, True, True, True, True,
   True, True, True, True, True, True, True, True,
-  True, True, True);
+  True, True, False);

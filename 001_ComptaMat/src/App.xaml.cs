@@ -1,9 +1,11 @@
 using System;
 using System.Data.OleDb;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Markup;
 
 namespace ComptaMat
 {
@@ -14,6 +16,8 @@ namespace ComptaMat
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // nombres et dates liés : lus et écrits selon les paramètres régionaux (sinon en-US)
+            FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement), new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
             new ConnexionDATA().LoadDataFromXML();
             if (!File.Exists("connexion_data.xml"))
             {

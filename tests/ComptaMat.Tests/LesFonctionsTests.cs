@@ -58,7 +58,7 @@ public class LesFonctionsTests
     [Theory]
     [InlineData("FR0009", "FR0010")]
     [InlineData("B99", "B100")]
-    [InlineData("", "1")]
+    [InlineData("", "000001")]
     public void IncrementNum_donne_le_code_suivant(string code, string attendu)
     {
         Assert.Equal(attendu, _fct.IncrementNum(code));

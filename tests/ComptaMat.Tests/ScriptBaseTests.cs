@@ -37,4 +37,23 @@ public class ScriptBaseTests
             .Select(_m => _m.Groups[1].Value);
         Assert.Empty(_nommees.Distinct().Except(_creees));
     }
+
+    [Fact]
+    public void Les_colonnes_des_filtres_fournisseur_et_beneficiaire_sont_creees_dans_leur_table()
+    {
+        string _script = Script();
+        IEnumerable<Match> _filtrees = Directory.GetFiles(Path.Combine(Racine(), "src"), "*.cs", SearchOption.AllDirectories)
+            .SelectMany(_f => Regex.Matches(File.ReadAllText(_f), @"\b(\w+(Fournis|Benef)) like "));
+        Assert.NotEmpty(_filtrees);
+        Assert.All(_filtrees, _m => Assert.Matches(@"CREATE TABLE tb_" + (_m.Groups[2].Value == "Fournis" ? "Fournisseur" : "Beneficiaire")
+            + @" \([^;]*\b" + _m.Groups[1].Value + " ", _script));
+    }
+
+    [Fact]
+    public void L_administrateur_n_a_qu_une_des_approbations_2_et_3_comme_Parametrage_l_enregistre()
+    {
+        Match _insert = Regex.Match(Script(), @"INSERT INTO tb_Users \(([^)]*)\)\s*VALUES \(([^)]*)\)");
+        string[] _colonnes = Regex.Split(_insert.Groups[1].Value, @",\s*"), _valeurs = Regex.Split(_insert.Groups[2].Value, @",\s*");
+        Assert.False(_valeurs[Array.IndexOf(_colonnes, "isApprouv2Doc")] == "True" && _valeurs[Array.IndexOf(_colonnes, "isApprouv3Doc")] == "True");
+    }
 }

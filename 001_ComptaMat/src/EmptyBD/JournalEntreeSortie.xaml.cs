@@ -87,7 +87,7 @@ namespace ComptaMat
                         _y = !string.IsNullOrEmpty(_y) ? _y : _dt.Month.ToString();
                         _val = "#" + _y + "/" + _m + "/" + _dt.Year + "#";
                     }
-                    else if (_pmtr.ToLower().Contains("sortie") || _pmtr.ToLower().Contains("entre") || _pmtr.ToLower().Contains("dispo") || _pmtr.ToLower().Contains("prix") || _pmtr.ToLower().Contains("remise")) { _val = _val.Replace(",", "."); _critr = "="; }
+                    else if (_pmtr.Contains("QTCmdMat") || _pmtr.Contains("TotalHTMat") || _pmtr.ToLower().Contains("dispo") || _pmtr.ToLower().Contains("prix") || _pmtr.ToLower().Contains("remise")) { _val = _val.Replace(",", "."); _critr = "="; }
                     else { _val = _isstrict ? "'" + _val + "'" : "'%" + _val + "%'"; _critr = " like "; }
                     if (_sgn.Contains("<") || _sgn.Contains(">")) { _critr = _sgn.Contains("<") ? "<" : ""; _critr = _sgn.Contains(">") ? ">" : _critr; _critr += _sgn.Contains("=") ? "=" : ""; }
                     _where = _pmtr + _critr + _val;
@@ -150,7 +150,8 @@ namespace ComptaMat
                 _agrega1 = _agrega1.ToLower().Contains("matière") ? "Code" : _agrega1;
                 _agrega1 = _agrega1.Contains("énéf") ? _CodeBenFourn : _agrega1;
                 _agrega1 = _agrega1.Contains("ournis") ? _CodeBenFourn : _agrega1;
-                var result = _mouvs.AsEnumerable().OrderBy(_agr => _agr.Field<object>(_agrega1)).GroupBy(_agr => _agr.Field<object>(_agrega1)).Select(_rsul => new
+                _agrega2 = string.IsNullOrEmpty(_agrega2) ? _agrega1 : _agrega2.ToLower().Contains("matière") ? "Code" : _agrega2.Contains("énéf") || _agrega2.Contains("ournis") ? _CodeBenFourn : _agrega2;
+                var result = _mouvs.AsEnumerable().OrderBy(_agr => _agr.Field<object>(_agrega1)).ThenBy(_agr => _agr.Field<object>(_agrega2)).GroupBy(_agr => new { v1 = _agr.Field<object>(_agrega1), v2 = _agr.Field<object>(_agrega2) }).Select(_rsul => new
                 {
                     Exercice = _rsul.ElementAt(0)["Exercice"],
                     Semestre = _rsul.ElementAt(0)["Semestre"],

@@ -98,7 +98,7 @@ namespace ComptaMat
         }
 
         /// <summary>
-        /// code suivant : la partie numérique finale est incrémentée en gardant sa largeur
+        /// code suivant : la partie numérique finale est incrémentée en gardant sa largeur (six chiffres pour le premier code, comme EN000000)
         /// </summary>
         public string IncrementNum(string _code)
         {
@@ -106,7 +106,7 @@ namespace ComptaMat
             string _prefixe = _code.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
             string _chiffres = _code.Substring(_prefixe.Length);
             long _num = _chiffres.Length > 0 ? long.Parse(_chiffres) : 0;
-            return _prefixe + (_num + 1).ToString(new string('0', Math.Max(_chiffres.Length, 1)));
+            return _prefixe + (_num + 1).ToString(new string('0', _chiffres.Length > 0 ? _chiffres.Length : 6));
         }
 
         /// <summary>
