@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.OleDb;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,6 +14,11 @@ namespace ComptaMat
 {
     public partial class Facturation : Window
     {
+        OleDbConnection Conn = new OleDbConnection();
+        OleDbDataAdapter MyAdapter = new OleDbDataAdapter();
+        DataSet dsMatiere = new DataSet();
+        DataTable mesMatiere = new DataTable();
+
        //============ Variables Generales ============
         private string _nomTVA = "TVA";
         private double _TVA = 19;
@@ -37,6 +44,25 @@ namespace ComptaMat
         public Facturation()
         {
             InitializeComponent();
+            try
+            {
+                _nomTVA = varsGlobe._NomTaxe; _TVA = double.Parse(varsGlobe._ValeurTaxe);
+                _nomBIC = varsGlobe._NomBIC; _BIC = double.Parse(varsGlobe._ValeurBIC);
+                _decimal = int.Parse(varsGlobe._PrecisionDeci); _deviz = varsGlobe._Devise;
+                lbTVA.Content = _nomTVA + " (" + _TVA.ToString(_getFonct.format(_TVA.ToString(), _decimal)) + "%) :";
+                lbBIC.Content = _nomBIC + " (" + _BIC.ToString(_getFonct.format(_BIC.ToString(), _decimal)) + "%) :";
+            }
+            catch (Exception) { }
+            try
+            {
+                Conn.ConnectionString = ConnexionDATA._stringCon;
+                Conn.Open();
+                MyAdapter.SelectCommand = new OleDbCommand("select * from tb_Matiere order by DescripMat", Conn);
+                MyAdapter.Fill(dsMatiere, "tb_Matiere");
+                mesMatiere = dsMatiere.Tables["tb_Matiere"];
+                Conn.Close();
+            }
+            catch (Exception ex) { Conn.Close(); MessageBox.Show(ex.Message, "Compta Mat : Connexion à la base", MessageBoxButton.OK, MessageBoxImage.Error); }
         }
 
         private void AjoutLigneOperation(int _numOrdre, string[] lesData)
@@ -64,6 +90,7 @@ namespace ComptaMat
                 cbDesignation.MaxHeight = 60;
                 cbDesignation.LostFocus += new RoutedEventHandler(cbMatiere_LostFocus);
                 cbDesignation.Text = lesData[1];
+                cbDesignation.ItemsSource = mesMatiere.AsDataView(); cbDesignation.DisplayMemberPath = "DescripMat";
                 wpItem.Children.Add(cbDesignation);
 
                 tbReference = new TextBox(); tbReference.Name = "tbReferenceMat" + numOp; tbReference.Width = 110; tbReference.BorderBrush = Brushes.LightGray;
@@ -250,12 +277,13 @@ namespace ComptaMat
                 }
                 else
                 {
-                    bool isItmExist = true;
+                    var rq = (from _item in mesMatiere.AsEnumerable() where _item["DescripMat"].ToString() == cbDesignation.Text select _item);
+                    bool isItmExist = rq.Count() > 0;
 
                     if (isItmExist)
                     {
                         tbReference = (TextBox)wpItem.Children[2];
-                        tbReference.Text = "ItemRef";
+                        tbReference.Text = rq.ElementAt(0)["RefMat"].ToString();
                         tbReference.IsReadOnly = true;
 
                         tbNumLot = (TextBox)wpItem.Children[7];
@@ -268,11 +296,11 @@ namespace ComptaMat
                         isPrixReviz = true;
                         isRmizNonApp = false;
                         tbPrixUnitaire = (TextBox)wpItem.Children[3];
-                        tbPrixUnitaire.Text = (isPrixReviz && !string.IsNullOrEmpty(tbPrixUnitaire.Text)) ? tbPrixUnitaire.Text : "2000";
+                        tbPrixUnitaire.Text = (isPrixReviz && !string.IsNullOrEmpty(tbPrixUnitaire.Text)) ? tbPrixUnitaire.Text : rq.ElementAt(0)["ValVente"].ToString();
                         tbPrixUnitaire.IsReadOnly = isPrixReviz ? false : true;
-                        _qtMaxDispo = 5;//max dispo
+                        _qtMaxDispo = double.Parse(rq.ElementAt(0)["StockTotalMat"].ToString());//max dispo
                         //-------------
-                        tbQuantite = (TextBox)wpItem.Children[4];
+                        tbQuantite = (TextBox)wpItem.Children[4]; tbQuantite.Tag = _qtMaxDispo;
                         if (string.IsNullOrEmpty(tbQuantite.Text))
                         {
                             tbQuantite.Text = "1";
@@ -311,6 +339,7 @@ namespace ComptaMat
                 tbMotant = (TextBox)wpItem.Children[6];
                 _PrixUnitaire = double.Parse(tbPrixUnitaire.Text.Replace(" ", ""));
                 _Quantite = double.Parse(tbQuantite.Text.Replace(" ", ""));
+                _qtMaxDispo = tbQuantite.Tag == null ? _qtMaxDispo : (double)tbQuantite.Tag;
                 if (_Quantite >= _qtMaxDispo)
                 {
                     _Quantite = _qtMaxDispo;
@@ -461,12 +490,15 @@ namespace ComptaMat
                     wpItem = (WrapPanel)tbReference.Parent;
                     if (!string.IsNullOrEmpty(tbReference.Text))
                     {
-                        bool isItmExist = true;
+                        var rq = (from _item in mesMatiere.AsEnumerable()
+                                  where (_item["RefMat"].ToString().ToUpper() == tbReference.Text.ToUpper() || _item["CodeMat"].ToString().ToUpper() == tbReference.Text.ToUpper())
+                                  select _item);
+                        bool isItmExist = rq.Count() > 0;
 
                         if (isItmExist)
                         {
                             cbDesignation = (ComboBox)wpItem.Children[1];
-                            cbDesignation.Text = "ItemDesignation";
+                            cbDesignation.Text = rq.ElementAt(0)["DescripMat"].ToString();
                             tbNumLot = (TextBox)wpItem.Children[7];
                             tbNumLot.Text = "";
                             dpDateFabriq = (DatePicker)wpItem.Children[8];
@@ -478,12 +510,12 @@ namespace ComptaMat
                             isPrixReviz = true;
                             isRmizNonApp = false;
                             tbPrixUnitaire = (TextBox)wpItem.Children[3];
-                            tbPrixUnitaire.Text = "2000";
+                            tbPrixUnitaire.Text = rq.ElementAt(0)["ValVente"].ToString();
                             tbPrixUnitaire.IsReadOnly = isPrixReviz ? false : true;
                             tbPrixUnitaire.Text = string.IsNullOrEmpty(tbPrixUnitaire.Text) ? "0" : tbPrixUnitaire.Text;
-                            _qtMaxDispo = 5;//max dispo
+                            _qtMaxDispo = double.Parse(rq.ElementAt(0)["StockTotalMat"].ToString());//max dispo
                             //======
-                            tbQuantite = (TextBox)wpItem.Children[4];
+                            tbQuantite = (TextBox)wpItem.Children[4]; tbQuantite.Tag = _qtMaxDispo;
                             if (string.IsNullOrEmpty(tbQuantite.Text))
                             {
                                 tbQuantite.Text = "1";
