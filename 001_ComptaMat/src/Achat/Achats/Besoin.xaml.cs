@@ -303,6 +303,7 @@ namespace ComptaMat
                                 cd_manip.ExecuteNonQuery();
                             }
                         }
+                        x9 = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
                         sql = "insert into tb_Besoin (NumBesoin, DateBesoin, EmisPAR, StatutBesoin, ResulatBesoin, NomBenef, CodeBenef, BenefFinal, " + 
                             "ObsChefBeneficiare, ObsGestionnaire, ObsOrdonnateur, Cachet1, Cachet2, Cachet3, Priorite, Exercice, Semestre, Trimestre, Periode, BesAjouterPar ) values (" 
                             + x2 + ", " + x3 + ", " + x4 + ", " + x5 + ", " + x6 + ", " + x7 + ", " + x8 + ", " + x9 + ", " 
@@ -402,6 +403,7 @@ namespace ComptaMat
                                 cd_manip.ExecuteNonQuery();
                             }
                         }
+                        x9 = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
                         sql = "update tb_Besoin set " + 
                             " DateBesoin =" + x3 + 
                             ", EmisPAR =" + x4 + 
@@ -447,7 +449,7 @@ namespace ComptaMat
             }
             catch (Exception er)//En cas d'erreur
             {
-                _transact.Rollback();//Annulation de la transaction
+                if (_transact != null && _transact.Connection != null) _transact.Rollback();//Annulation de la transaction
                 Conn.Close();
                 msgManip = er.Message;
             }
