@@ -55,6 +55,9 @@ namespace ComptaMat
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\nLa base de données " + ConnexionDATA._dirPath + "\\bdzsk n'a pas pu être créée.", "Compta Mat : Création de la base de données", MessageBoxButton.OK, MessageBoxImage.Hand);
+                OleDbConnection.ReleaseObjectPool();
+                try { if (File.Exists(ConnexionDATA._dirPath + "\\bdzsk")) File.Delete(ConnexionDATA._dirPath + "\\bdzsk"); }
+                catch (IOException) { }
                 Shutdown();
                 return false;
             }
