@@ -319,7 +319,7 @@ namespace ComptaMat
             }
             catch (System.Exception errMsg)
             {
-                _transact.Rollback();
+                if (_transact != null && _transact.Connection != null) _transact.Rollback();
                 Conn.Close();
                 msgManip = errMsg.Message;
             }
@@ -634,7 +634,7 @@ namespace ComptaMat
                             }
                             //copie et enregistre l'image dans le dossiers destinataires
                             var _file = _openFD.FileName;
-                            var _dest = Path.Combine(_dossierFichier, _openFD.SafeFileName);
+                            var _dest = Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + _openFD.SafeFileName);
                             File.Copy(_file, _dest, true);
                             tbPhotoBenef.Text = _dest;
                         }
@@ -655,7 +655,7 @@ namespace ComptaMat
                         }
                         //copie et enregistre l'image dans le dossiers destinataires
                         var _file = _openFD.FileName;
-                        var _dest = Path.Combine(_dossierFichier, _openFD.SafeFileName);
+                        var _dest = Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + _openFD.SafeFileName);
                         File.Copy(_file, _dest, true);
                         tbPhotoBenef.Text = _dest;
                     }
