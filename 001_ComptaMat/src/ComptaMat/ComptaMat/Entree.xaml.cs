@@ -501,7 +501,7 @@ namespace ComptaMat
                                         break;
                                     }
                                 }
-                                _varQTCmd = double.Parse(_QTCmd) - double.Parse(_anc_QTCmd);
+                                _varQTCmd = double.Parse(_QTCmd, CultureInfo.InvariantCulture) - double.Parse(_anc_QTCmd, CultureInfo.InvariantCulture);
                                 if (isNouvLig)
                                 {
                                     _NumControle = NombreSql(_NumControle);
@@ -527,7 +527,7 @@ namespace ComptaMat
                                         _QTCmdSortieMat = "0";
                                         _TotalHTEntreeMat = "-" + _Montant;
                                         _TotalHTSortieMat = "0";
-                                        _TotalTTCEntreeMat = _TotalTTCMat;
+                                        _TotalTTCEntreeMat = "-" + _TotalTTCMat;
                                         _TotalTTCSortieMat = "0";
                                         _requete = "delete from tb_LigneEntree where NumControle =" + _NumControle;
                                     }
@@ -548,7 +548,7 @@ namespace ComptaMat
                                 //stock des matieres
                                 if (_TypeMat.ToLower().Contains("rissable") && _varQTCmd != 0)
                                 {
-                                    _QTCmd = _varQTCmd.ToString();
+                                    _QTCmd = _varQTCmd.ToString().Replace(",", ".");
                                     _requete = "update tb_Matiere set StockTotalMat = (StockTotalMat + " + _QTCmd + ") where CodeMat =" + _CodeMat;
                                     cd_manip = new OleDbCommand(_requete, Conn, _transact);
                                     cd_manip.ExecuteNonQuery();
@@ -607,7 +607,10 @@ namespace ComptaMat
             }
             catch (Exception e)
             {
-                _transact.Rollback();
+                if (_transact != null && _transact.Connection != null)
+                {
+                    _transact.Rollback();
+                }
                 Conn.Close();
                 msgManip = e.Message;
             }
@@ -897,6 +900,10 @@ namespace ComptaMat
                 mesEntree = dsEntreeBis.Tables["tb_Entree"];
                 Conn.Close();
                 dgListe.ItemsSource = mesEntree.AsDataView();
+                spCorps.DataContext = dgListe.ItemsSource;
+                brReference.DataContext = dgListe.ItemsSource;
+                tbCondiPaieFournis.DataContext = dgListe.ItemsSource;
+                myNav = CollectionViewSource.GetDefaultView(dgListe.ItemsSource);
                 _ValCATotal = 0;
                 foreach (DataRowView item in dgListe.ItemsSource)
                 {
