@@ -562,7 +562,7 @@ namespace ComptaMat
                                 }
                                 
 
-                                _varQTCmd = double.Parse(_QTCmd) - double.Parse( _anc_QTCmd);
+                                _varQTCmd = double.Parse(_QTCmd, System.Globalization.CultureInfo.InvariantCulture) - double.Parse(_anc_QTCmd, System.Globalization.CultureInfo.InvariantCulture);
 
                                 if (isSortieExiste)
                                 {
@@ -609,7 +609,7 @@ namespace ComptaMat
                                 #region Stock
                                 if (_TypeMat.ToLower().Contains("rissable") && (_varQTCmd != 0))
                                 {
-                                    _QTCmd = _varQTCmd.ToString();
+                                    _QTCmd = _varQTCmd.ToString().Replace(",", ".");
                                     strManip = "update tb_Matiere set StockTotalMat = (StockTotalMat - " + _QTCmd + ") where CodeMat =" + _CodeMat;
                                     cd_manip = new OleDbCommand(strManip, Conn, _transact);
                                     cd_manip.ExecuteNonQuery();
@@ -696,7 +696,7 @@ namespace ComptaMat
             }
             catch (Exception ex)
             {
-                _transact.Rollback();
+                if (_transact != null && _transact.Connection != null) { _transact.Rollback(); }
                 Conn.Close();
                 msgManip = ex.Message;
             }
@@ -908,7 +908,7 @@ namespace ComptaMat
                         _crit == "Conditions paie" ? "CondiPaieBenef" : _crit == "Délai paie" ? "DelaiPaieBenef" : _crit == "Justicatif" ? "NumBonCMD" :
                         _crit == "Emetteur" ? "EmetteurBonCMD" : _crit == "Valeur" ? "TotalHT" : _crit == "Mois" ? "Periode" :
                         _crit == "Trimestre" ? "Trimestre" : _crit == "Semestre" ? "Semestre" : _crit == "Exercice" ? "Exercice" :
-                        _crit == "Creé Par" ? "SrtAjouterPar" : _crit == "Modifié Par" ? "SrtModifierPar" : "NumSortie";
+                        _crit == "Creé Par" ? "SrtAjouterPar" : _crit == "Modifié Par" ? "SrtModifierPar" : _crit == "Matière" ? "DescripMat" : "NumSortie";
                     string _val = _filtrV1, _op = "=";
                     _filtrV1 = _val.Replace("=", "").Replace("<", "").Replace(">", "");
                     if (_filtrV2.Contains("Date"))
@@ -940,6 +940,7 @@ namespace ComptaMat
                     }
                     _where = _filtrV2 + _op + _filtrV1;
                     _where = _filtrV2 == "CodeBenef" ? "(CodeBenef like " + _filtrV1 + " or NomBenef like " + _filtrV1 + ")" : _where;
+                    _where = _filtrV2 == "DescripMat" ? "NumSortie in (select NumSortie from tb_LigneSortie where DescripMat like " + _filtrV1 + " or CodeMat like " + _filtrV1 + ")" : _where;
                     
                     _where = " where " + _wher1 + _andor + _where;
                     _where = _where.Replace("|", "where");
@@ -1136,6 +1137,7 @@ namespace ComptaMat
                         if (_Quantite > _qtMaxDispo)
                         {
                             _Quantite = _qtMaxDispo;
+                            tbQuantite.Text = _Quantite.ToString(_getFonct.format(_Quantite.ToString(), _decimal));
                             tbPrixUnitaire = wpItem.Children[3] as TextBox;
                             _PrixUnitaire = double.Parse(tbPrixUnitaire.Text.Replace(" ", ""));
                             tbMotant = wpItem.Children[8] as TextBox;
@@ -1207,6 +1209,14 @@ namespace ComptaMat
                     var rqMat = (from _inf in mesMatiere.AsEnumerable() where _inf.Field<string>("CodeMat") == tbCodeMat.Text select _inf);
 
                     _TypeMat = rqMat.ElementAt(0)["TypeMat"].ToString();
+                    if (tbQuantite.Tag == null)
+                    {
+                        tbNumControle = wpItem.Children[10] as TextBox;
+                        var rqAnc = (from _li in mesLigneSortie.AsEnumerable() where _li["NumControle"].ToString() == tbNumControle.Text select _li);
+                        String _ancQt = rqAnc.Count() > 0 ? rqAnc.ElementAt(0)["QTCmdMat"].ToString() : "0";
+                        String _stkMat = rqMat.ElementAt(0)["StockTotalMat"].ToString();
+                        tbQuantite.Tag = (double.Parse(_getFonct.IsFloat(_stkMat) ? _stkMat : "0") + double.Parse(_getFonct.IsFloat(_ancQt) ? _ancQt : "0")).ToString();
+                    }
                     _qtMaxDispo = double.Parse(tbQuantite.Tag.ToString());
 
                     if ((_Quantite >= _qtMaxDispo) && (_TypeMat.Contains("rissable")))
