@@ -34,11 +34,11 @@ namespace ComptaMat
                 int passe = 20;// 10 lorsque > nx char
                 int i = 0;
                 int nbPage = 0;
-                int[] nbLigne = new int[100];
+                int[] nbLigne = new int[Math.Max(100, nbrLigne + 1)];
                 int passePage = 0;
                 int nx = 50;
 
-                for (int i1 = 0; i1 < 100; i1++) nbLigne[i1] = passe;
+                for (int i1 = 0; i1 < nbLigne.Length; i1++) nbLigne[i1] = passe;
                 string val = "";
 
                 foreach (DataRow dr in mesMouv.AsEnumerable())
