@@ -798,7 +798,6 @@ namespace ComptaMat
                     pLigneO3.Inlines.Add(lblText);
 
                     lignGlob2.Blocks.Add(pLigneO3);
-                    lignGlob2.Blocks.Add(pLigneO3);
 
                     numberligne++;
                     Paragraph pLigneO4 = new Paragraph();
