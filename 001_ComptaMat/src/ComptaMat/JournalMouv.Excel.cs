@@ -13,8 +13,8 @@ namespace ComptaMat
     {
         JournalMvtModel bdmouv = new JournalMvtModel();
         List<Journalmouv> ListeMouvement = new List<Journalmouv>();
-        System.IO.StreamWriter tw = new System.IO.StreamWriter(@"..\Ressources\Journal_Mouvement.txt");
-        System.IO.StreamWriter x = new System.IO.StreamWriter(@"..\Ressources\x.txt");
+        System.IO.StreamWriter tw;
+        System.IO.StreamWriter x;
 
         public JournalMouv()
         {
@@ -190,6 +190,8 @@ namespace ComptaMat
         {
 
             var journauxFiltresEnt = dgMouv.Items.Cast<Journalmouv>().Where(jour => jour.StkEntree != 0).OrderBy(jour => jour.unjournal).ToList();
+            if (bdAED.Columns.Count == 0)
+                for (char col = 'A'; col <= 'U'; col++) bdAED.Columns.Add(col.ToString());
 
             int i = 0;
             int j = 0;
@@ -261,6 +263,8 @@ namespace ComptaMat
                     bdAED.Rows[i + 1]["M"] = "Total";
                     bdAED.Rows[i + 1]["R"] = "Remise";
                     bdAED.Rows[i + 1]["S"] = "Montant";
+                    if (bdAED.Rows.Count < i + 3) bdAED.Rows.Add(bdAED.NewRow());
+                    i++;
 
 
                     //ENTREE DES LIGNES DE VALEUR
@@ -298,7 +302,7 @@ namespace ComptaMat
 
                         if (dernJournal == 0) i++;
 
-                        for (int c = bdAED.Rows.Count; c != i + 2; c++)
+                        for (int c = bdAED.Rows.Count; c < i + 2; c++)
                         {
                             DataRow row = bdAED.NewRow();
                             bdAED.Rows.Add(row);
@@ -317,6 +321,8 @@ namespace ComptaMat
     {
 
         var journauxFiltresEnt = dgMouv.Items.Cast<Journalmouv>().Where(jour => jour.StkSortie != 0).OrderBy(jour => jour.unjournal).ToList();
+        if (bdAED.Columns.Count == 0)
+            for (char col = 'A'; col <= 'U'; col++) bdAED.Columns.Add(col.ToString());
 
         int i = 0;
         int j = 0;
@@ -386,6 +392,8 @@ namespace ComptaMat
                 bdAED.Rows[i + 1]["L"] = "PU";
                 bdAED.Rows[i + 1]["M"] = "Total";
                 bdAED.Rows[i + 1]["S"] = "Montant";
+                if (bdAED.Rows.Count < i + 3) bdAED.Rows.Add(bdAED.NewRow());
+                i++;
 
                 //ENTREE DES LIGNES DE VALEUR
                 bdAED.Rows[i + 1]["I"] = jour.Reference;
@@ -411,7 +419,7 @@ namespace ComptaMat
 
                     if (dernJournal == 0) i++;
 
-                    for (int c = bdAED.Rows.Count; c != i + 2; c++)
+                    for (int c = bdAED.Rows.Count; c < i + 2; c++)
                     {
                         DataRow row = bdAED.NewRow();
                         bdAED.Rows.Add(row);
@@ -441,6 +449,8 @@ namespace ComptaMat
         private void btEnregistrer_Click(object sender, RoutedEventArgs e)
         {
 
+            tw = new System.IO.StreamWriter(@"..\Ressources\Journal_Mouvement.txt");
+            x = new System.IO.StreamWriter(@"..\Ressources\x.txt");
             charger_txtFileList(@"..\Ressources\Journal_Mouvement.txt");
 
             MessageBox.Show("Fichier enregistré!!");
@@ -478,6 +488,12 @@ namespace ComptaMat
                 }
 
                 //actualiser les totaux de la table sélectionnée
+                tbTotStkDispo.Clear();
+                tbTotStkEntree.Clear();
+                tbTotStkSortie.Clear();
+                tbTotValDispo.Clear();
+                tbTotValEntree.Clear();
+                tbTotValSortie.Clear();
                 ActualCompta(FiltreListe);
 
                 dgMouv.IsReadOnly = true;
