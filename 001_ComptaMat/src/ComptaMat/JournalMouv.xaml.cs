@@ -174,7 +174,7 @@ namespace ComptaMat
             {
                 if (this._Date != value)
                 {
-                    this._Date = (DateTime)value;
+                    this._Date = value.GetValueOrDefault();
                     NotifyPropertyChanged();
 
                 }
