@@ -87,7 +87,7 @@ namespace ComptaMat
                         _y = !string.IsNullOrEmpty(_y) ? _y : _dt.Month.ToString();
                         _val = "#" + _y + "/" + _m + "/" + _dt.Year + "#";
                     }
-                    else if (_pmtr.Contains("QTCmdMat") || _pmtr.Contains("TotalHTMat") || _pmtr.ToLower().Contains("dispo") || _pmtr.ToLower().Contains("prix") || _pmtr.ToLower().Contains("remise")) { _val = _val.Replace(",", "."); _critr = "="; }
+                    else if (_pmtr.Contains("QTCmdMat") || _pmtr.Contains("TotalHTMat") || _pmtr.ToLower().Contains("dispo") || _pmtr.ToLower().Contains("prix") || _pmtr.ToLower().Contains("remise")) { _val = double.Parse(_val.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture).ToString("R", System.Globalization.CultureInfo.InvariantCulture); _critr = "="; }
                     else { _val = _isstrict ? "'" + _val + "'" : "'%" + _val + "%'"; _critr = " like "; }
                     if (_sgn.Contains("<") || _sgn.Contains(">")) { _critr = _sgn.Contains("<") ? "<" : ""; _critr = _sgn.Contains(">") ? ">" : _critr; _critr += _sgn.Contains("=") ? "=" : ""; }
                     _where = _pmtr + _critr + _val;
@@ -711,9 +711,9 @@ namespace ComptaMat
                 Label _entLine2 = new Label(); _entLine2.Background = _LeType.ToLower().Contains("ntr") ? System.Windows.Media.Brushes.Green : Brushes.Orange;
                 int _sizedt = mesMouv.Rows.Count;
                 int _sizePg = 20, _indexDg = 0, _indexPage = 0;
-                int[] _sizePgArray = new int[100];
+                int[] _sizePgArray = new int[_sizedt + 100];
                 int _ncmin = 50;
-                for (int _i = 0; _i < 100; _i++) { _sizePgArray[_i] = _sizePg; }
+                for (int _i = 0; _i < _sizePgArray.Length; _i++) { _sizePgArray[_i] = _sizePg; }
                 string _criTitre = "";
                 foreach (DataRow _drdg in mesMouv.AsEnumerable())
                 {
