@@ -775,7 +775,7 @@ namespace ComptaMat
                             }
 
                             filename = dlg.FileName;
-                            var _newfilename = Path.Combine(_dossierFichier, dlg.SafeFileName);
+                            var _newfilename = Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + dlg.SafeFileName);
 
                             File.Copy(filename, _newfilename, true);
                             tbPhotoFournis.Text = _newfilename;
@@ -805,7 +805,7 @@ namespace ComptaMat
                         }
 
                         filename = dlg.FileName;
-                        var _newfilename = Path.Combine(_dossierFichier, dlg.SafeFileName);
+                        var _newfilename = Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + dlg.SafeFileName);
 
                         File.Copy(filename, _newfilename, true);
                         tbPhotoFournis.Text = _newfilename;
