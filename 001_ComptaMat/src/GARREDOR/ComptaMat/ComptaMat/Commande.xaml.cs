@@ -49,6 +49,7 @@ namespace ComptaMat
         private string _deviz = "F CFA";
         private ICollectionView myNav;
         private bool _isTous = true;
+        private bool _manipOk = false;
 
         //variables item
         private WrapPanel wpItem;
@@ -214,6 +215,7 @@ namespace ComptaMat
         {
             try
             {
+                _manipOk = false;
                 Conn.ConnectionString = this.StrConn;
                 Conn.Open();
                 _transact = Conn.BeginTransaction();
@@ -294,7 +296,7 @@ namespace ComptaMat
                         {
                             wpItem = item as WrapPanel;
                             tbCodeMat = wpItem.Children[11] as TextBox;
-                            if (!string.IsNullOrEmpty(tbCodeMat.Text))
+                            if (!string.IsNullOrEmpty(tbCodeMat.Text) && wpItem.Height != 0)
                             {
                                 cbDesignation = wpItem.Children[1] as ComboBox;
                                 tbReference = wpItem.Children[2] as TextBox;
@@ -476,8 +478,11 @@ namespace ComptaMat
                                                 _CondiMat + ", " + _PositionMat + ", " + _TypeMat + ", " + _NomDepot + ", " + _QTCmd + ", " + _QTDispoMat + ", " + _UnitPrice + ", " + _Montant + ", " + _TX_VAT + ", " + _ValTVAMat + ", " + _Remise + ", " + _TX_RMZ + ", " +
                                                 _NetHT + ", " + _ObsLigneBonCMDMat + ") ";
                                 }
-                                cd_manip = new OleDbCommand(req, Conn, _transact);
-                                cd_manip.ExecuteNonQuery();
+                                if (_isExist || wpItem.Height != 0)
+                                {
+                                    cd_manip = new OleDbCommand(req, Conn, _transact);
+                                    cd_manip.ExecuteNonQuery();
+                                }
                             }
                         }
                         
@@ -585,8 +590,11 @@ namespace ComptaMat
                                              _GarantieNot + ", " + _SAVVal + ", " + _SAVNot + ", " + _SolvNot + ", " + _FiscNot + ", " + _EvalFinale +
                                              ", " + _DocLien + ", " + _ObsEtDecision + ") ";
                             }
-                            cd_manip = new OleDbCommand(_allLigneJust, Conn, _transact);
-                            cd_manip.ExecuteNonQuery();
+                            if (_isExistJust || !tbSoumissio.Text.EndsWith("|Suppr"))
+                            {
+                                cd_manip = new OleDbCommand(_allLigneJust, Conn, _transact);
+                                cd_manip.ExecuteNonQuery();
+                            }
                         }
                     }
                 }
@@ -594,6 +602,8 @@ namespace ComptaMat
                 cd_manip.ExecuteNonQuery();
 
                 _transact.Commit();
+                _transact = null;
+                _manipOk = true;
 
                 Conn.Close();
                 
@@ -603,7 +613,8 @@ namespace ComptaMat
             }
             catch (Exception bm)
             {
-                _transact.Rollback();
+                if (_transact != null) _transact.Rollback();
+                _transact = null;
                 Conn.Close();
                 msgManip = bm.Message;
             }
@@ -2130,6 +2141,11 @@ namespace ComptaMat
                         if (res == MessageBoxResult.Yes)
                         {
                             ManipBonCMD("U");
+                            if (!_manipOk)
+                            {
+                                MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error);
+                                return;
+                            }
                             btEnregistrer.IsEnabled = false;
                             dgListe.IsEnabled = true;
                             codeModif = "";
@@ -2149,6 +2165,11 @@ namespace ComptaMat
                             && !string.IsNullOrEmpty(dpDateBonCMD.Text) && itmDetBonCMD.Children.Count > 0)
                             {
                                 ManipBonCMD("I");
+                                if (!_manipOk)
+                                {
+                                    MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    return;
+                                }
                                 myNav.MoveCurrentToLast();
                                 dgIndex = dgListe.Items.Count - 1;
                                 dgListe.SelectedIndex = dgIndex;
