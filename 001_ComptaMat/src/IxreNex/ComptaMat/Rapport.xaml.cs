@@ -693,7 +693,6 @@ namespace ComptaMat
                         paragraphe.Inlines.Add(entetStoMont);
 
                         cel.Blocks.Add(paragraphe);
-                        cel.Blocks.Add(paragraphe);
                         _enregNumero++;
                         paragraphe = new Paragraph();
                     paragraphe.Name = "_ligneOp" + _enregNumero;
