@@ -42,6 +42,7 @@ namespace ComptaMat
         // variables de manipulation
         string codeModif = "";
         string msgManip = "";
+        bool manipOk = false;
         #endregion
 
         #region Section initialiation composanses et charegement des données
@@ -157,6 +158,7 @@ namespace ComptaMat
         public void ManipMatiere(string laManip)
         {
             string _req = "";
+            this.manipOk = false;
             string _codeEncours = "'" + tbCodeMat.Text.Replace("'", "''") + "'";
             try
             {
@@ -208,6 +210,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(_req, Conn, this._transact);
                 cd_manip.ExecuteNonQuery();
                 this._transact.Commit();
+                this.manipOk = true;
                 Conn.Close();
 
                 // recharger le datagrid si c'est pas une mise à jour simple
@@ -289,6 +292,11 @@ namespace ComptaMat
                         if (!string.IsNullOrEmpty(tbCodeMat.Text) && !string.IsNullOrEmpty(tbDescripMat.Text))
                         {
                             ManipMatiere("I");
+                            if (!this.manipOk)
+                            {
+                                MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error);
+                                return;
+                            }
                             this.tbCodeMat.IsReadOnly = true;
                             myNav.MoveCurrentToLast();
                             this.dgIndex = dgListe.Items.Count - 1;
