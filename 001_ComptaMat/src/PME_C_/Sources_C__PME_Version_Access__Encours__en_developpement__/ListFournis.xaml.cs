@@ -74,7 +74,7 @@ namespace ComptaMat
                     }
                     else if (nomcolumn.ToLower().Contains("remise") || nomcolumn.ToLower().Contains("dure") || nomcolumn.ToLower().Contains("delai") || nomcolumn.ToLower().Contains("reclam") || nomcolumn.ToLower().Contains("taxe"))
                     {
-                        txtfiltre = txtfiltre.Replace(",", ".");
+                        txtfiltre = double.Parse(txtfiltre.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
                         typOper = "=";
                     }
                     else
@@ -309,9 +309,9 @@ namespace ComptaMat
                     }
                     Conn.ConnectionString = StrConn;
                     string sqlsave = "";
-                    Conn.Open();
                     try
                     {
+                        Conn.Open();
                         sqlsave = "insert into tb_Rapport values(?, ?, ?, ?, 'frn');";
                         cd_manip = new OleDbCommand(sqlsave, Conn);
                         cd_manip.Parameters.AddWithValue("@NomRapport", cbSavedSelect.Text.Replace("'", ""));
