@@ -215,10 +215,12 @@ namespace ComptaMat
                 }
                 this._transact.Commit();
                 Conn.Close();
+                _Exo = "";
             }
             catch (Exception EE)
             {
-                _transact.Rollback(); Conn.Close();
+                if (_transact != null && _transact.Connection != null) _transact.Rollback();
+                Conn.Close();
                 msgfAjout = EE.Message;
             }
         }
