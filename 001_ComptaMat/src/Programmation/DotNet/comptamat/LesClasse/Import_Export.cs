@@ -683,7 +683,6 @@ namespace ComptaMat
                     lblCorpsLine3.Width = lblColObs.Width;
                     paragraphSsCorpsNLigne2.Inlines.Add(lblCorpsLine3);
                     tableCell2.Blocks.Add(paragraphSsCorpsNLigne2);
-                    tableCell2.Blocks.Add(paragraphSsCorpsNLigne2);
                     idx++;
                     paragraphSsCorpsNLigne2 = new Paragraph();
                     paragraphSsCorpsNLigne2.Name = "_ligneOp" + idx;
