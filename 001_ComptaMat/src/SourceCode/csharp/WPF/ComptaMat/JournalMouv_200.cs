@@ -79,7 +79,7 @@ namespace ComptaMat
             }
             catch (Exception t)
             {
-                _transact.Rollback();
+                if (_transact != null && _transact.Connection != null) _transact.Rollback();
                 Conn.Close();
                 MessageBox.Show(t.Message, "Compta Mat : Mise à jour encodage", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -108,7 +108,7 @@ namespace ComptaMat
                         _variable == "Semestre" ? "Semestre" :
                         _variable == "Trimestre" ? "Trimestre" :
                         _variable == "Mois" ? "Periode" :
-                        _variable == "Date" ? "Format(DateMouv, 'dd/mm/yyyy')" :
+                        _variable == "Date" ? "DateValue(DateMouv)" :
                         _variable == "Type mouvement" ? "TypeMouv" :
                         _variable == "Numéro" ? "NumMouv" :
                         _variable == "Justificatif" ? "NumPieceJustif" :
