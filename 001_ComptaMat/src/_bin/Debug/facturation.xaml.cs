@@ -552,7 +552,7 @@ namespace ComptaMat
                     }
                     else
                     {
-                        _Rmz = double.Parse(tbRemiseGen.Text.Replace(" ", "")) * 100 / _montTotalHT;
+                        _Rmz = _montTotalHT != 0 ? double.Parse(tbRemiseGen.Text.Replace(" ", "")) * 100 / _montTotalHT : _Rmz;
                     }
                     _Rmz = _Rmz > 100 ? 100 : _Rmz;
                     lbRemiseGen.Content = "Remise (" + _Rmz.ToString(_getFonct.format(_Rmz.ToString(), _decimal)) + "%) :";
@@ -638,7 +638,7 @@ namespace ComptaMat
                     }
                     else
                     {
-                        _BIC = double.Parse(tbBIC.Text.Replace(" ", "")) * 100 / _montTotalHT;
+                        _BIC = _montTotalHT != 0 ? double.Parse(tbBIC.Text.Replace(" ", "")) * 100 / _montTotalHT : _BIC;
                     }
                     _BIC = _BIC > 100 ? 100 : _BIC;
 
