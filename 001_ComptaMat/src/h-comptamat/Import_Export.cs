@@ -43,11 +43,11 @@ namespace ComptaMat
                 int _ctlogn = mesData.Rows.Count;
                 int _i = 0;
                 int _j = 0;
-                int[] limiteSaut = new int[100];
+                int[] limiteSaut = new int[Math.Max(100, _ctlogn + 1)];
                 int NbreDesig = 0;
                 int _limite = 50;  //en fonction de la taille des caractere
                 int ctrAdapte = LimiteSaut;
-                for (int ctrI = 0; ctrI < 100; ctrI++) { limiteSaut[ctrI] = ctrAdapte; }
+                for (int ctrI = 0; ctrI < limiteSaut.Length; ctrI++) { limiteSaut[ctrI] = ctrAdapte; }
                 foreach (System.Data.DataRow ligne1 in mesData.AsEnumerable())
                 {
                     String ctrDesi = ligne1[_codeDesi].ToString();
