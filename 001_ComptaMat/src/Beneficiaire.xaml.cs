@@ -480,6 +480,8 @@ namespace ComptaMat
 
                 //-----Lie les données au Grid
                 dgListe.ItemsSource = mesBenef.AsDataView();
+                spCorps.DataContext = dgListe.ItemsSource;
+                myNav = System.Windows.Data.CollectionViewSource.GetDefaultView(dgListe.ItemsSource);
                 lbNbrEnrg.Content = "Enregistrement : " + mesBenef.Rows.Count + " bénéficiaire(s)";
             }
             catch (System.Exception errMsg)

@@ -606,6 +606,8 @@ namespace ComptaMat
 
                 // Lalaison des données désiré avec les widgets qui les representes
                 dgListe.ItemsSource = mesFournis.AsDataView();
+                this.spCorps.DataContext = this.dgListe.ItemsSource;
+                myNav = CollectionViewSource.GetDefaultView(this.dgListe.ItemsSource);
 
                 // affichage du nombre d'enregistrement
                 this.lbNbrEnrg.Content = "Enregistrement : " + this.mesFournis.Rows.Count + " fournisseur(s)";

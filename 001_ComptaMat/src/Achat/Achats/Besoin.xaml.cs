@@ -687,6 +687,9 @@ namespace ComptaMat
                 mesBesoin = dsBesoinBis.Tables["tb_Besoin"];
                 Conn.Close();
                 dgListe.ItemsSource = mesBesoin.AsDataView();
+                spCorps.DataContext = dgListe.ItemsSource;
+                spDemandPF.DataContext = dgListe.ItemsSource;
+                myNav = CollectionViewSource.GetDefaultView(dgListe.ItemsSource);
                 lbNbrEnrg.Content = "Enregistrement : " + dgListe.Items.Count;
             }
             catch (Exception er)//En cas d'erreur

@@ -958,6 +958,10 @@ namespace ComptaMat
                 Conn.Close();
 
                 dgListe.ItemsSource = mesSortie.AsDataView();
+                spCorps.DataContext = dgListe.ItemsSource;
+                brReference.DataContext = dgListe.ItemsSource;
+                tbCondiPaieBenef.DataContext = dgListe.ItemsSource;
+                myNav = CollectionViewSource.GetDefaultView(dgListe.ItemsSource);
 
                 _ValCATotal = 0;
                 foreach (DataRowView dr in dgListe.ItemsSource) { _ValCATotal += double.Parse(dr["TotalHT"].ToString()); }

@@ -1219,6 +1219,10 @@ namespace ComptaMat
                 mesBonCMD = dsBonCMDBis.Tables["tb_BonCMD"];
                 Conn.Close();
                 dgListe.ItemsSource = mesBonCMD.AsDataView();
+                spCorps.DataContext = dgListe.ItemsSource;
+                brReference.DataContext = dgListe.ItemsSource;
+                tbCondiPaieBonCMD.DataContext = dgListe.ItemsSource;
+                myNav = CollectionViewSource.GetDefaultView(dgListe.ItemsSource);
                 _ValCATotal=0;
                 foreach (DataRowView dr in dgListe.ItemsSource)
                 {
