@@ -1221,7 +1221,7 @@ namespace ComptaMat
                             File.SetAttributes(_dossierFichier, FileAttributes.Hidden); ;
                         }
                         string SourceFile = dlg.FileName; // Path Source
-                        string DestFile = System.IO.Path.Combine(_dossierFichier, dlg.SafeFileName); // Path destination
+                        string DestFile = System.IO.Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + dlg.SafeFileName); // Path destination
 
                         // To copy a file to another location and
                         // overwrite the destination file if it already exists.

@@ -1572,7 +1572,7 @@ namespace ComptaMat
                             File.SetAttributes(_dossierFichier, FileAttributes.Hidden);
                         }
                         string _monFichier = op.FileName;
-                        string _adressFichier = Path.Combine(_dossierFichier, op.SafeFileName);
+                        string _adressFichier = Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + op.SafeFileName);
                         try
                         {
                             File.Copy(_monFichier, _adressFichier, true);

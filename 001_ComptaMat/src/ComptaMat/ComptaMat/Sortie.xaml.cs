@@ -1692,7 +1692,7 @@ namespace ComptaMat
                         }
 
                         String sourceFile = openFileDlg.FileName;
-                        String destFile = System.IO.Path.Combine(_dossierFichier, openFileDlg.SafeFileName);
+                        String destFile = System.IO.Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + openFileDlg.SafeFileName);
 
                         try
                         {

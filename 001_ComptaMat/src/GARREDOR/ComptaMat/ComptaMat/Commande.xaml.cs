@@ -2004,7 +2004,7 @@ namespace ComptaMat
                                 System.IO.File.SetAttributes(_dossierFichier2, System.IO.FileAttributes.Hidden);
                             }
                             string sourceFile = OpenFileDialog1.FileName;
-                            string destFile = System.IO.Path.Combine(_dossierFichier2, OpenFileDialog1.SafeFileName);
+                            string destFile = System.IO.Path.Combine(_dossierFichier2, Guid.NewGuid().ToString("N") + "_" + OpenFileDialog1.SafeFileName);
                             System.IO.File.Copy(sourceFile, destFile, true);
                             tbPVDepouy.Text = destFile;
                         }
@@ -2031,7 +2031,7 @@ namespace ComptaMat
                             System.IO.File.SetAttributes(_dossierFichier2, System.IO.FileAttributes.Hidden);
                         }
                         string sourceFile = OpenFileDialog1.FileName;
-                        string destFile = System.IO.Path.Combine(_dossierFichier2, OpenFileDialog1.SafeFileName);
+                        string destFile = System.IO.Path.Combine(_dossierFichier2, Guid.NewGuid().ToString("N") + "_" + OpenFileDialog1.SafeFileName);
                         System.IO.File.Copy(sourceFile, destFile, true);
                         tbPVDepouy.Text = destFile;
                     }
@@ -2069,7 +2069,7 @@ namespace ComptaMat
                                 System.IO.File.SetAttributes(_dossierFichier2, System.IO.FileAttributes.Hidden);
                             }
                             string sourceFile = OpenFileDialog1.FileName;
-                            string destFile = System.IO.Path.Combine(_dossierFichier2, OpenFileDialog1.SafeFileName);
+                            string destFile = System.IO.Path.Combine(_dossierFichier2, Guid.NewGuid().ToString("N") + "_" + OpenFileDialog1.SafeFileName);
                             System.IO.File.Copy(sourceFile, destFile, true);
                             tbDocLien.Text = destFile;
                         }
@@ -2096,7 +2096,7 @@ namespace ComptaMat
                             System.IO.File.SetAttributes(_dossierFichier2, System.IO.FileAttributes.Hidden);
                         }
                         string sourceFile = OpenFileDialog1.FileName;
-                        string destFile = System.IO.Path.Combine(_dossierFichier2, OpenFileDialog1.SafeFileName);
+                        string destFile = System.IO.Path.Combine(_dossierFichier2, Guid.NewGuid().ToString("N") + "_" + OpenFileDialog1.SafeFileName);
                         System.IO.File.Copy(sourceFile, destFile, true);
                         tbDocLien.Text = destFile;
                     }
@@ -2295,7 +2295,7 @@ namespace ComptaMat
                             File.SetAttributes(_dossierFichier, FileAttributes.Hidden);
                         }
                         string sourceFile = OpenFileDialog1.FileName;
-                        string destFile = System.IO.Path.Combine(_dossierFichier, OpenFileDialog1.SafeFileName);
+                        string destFile = System.IO.Path.Combine(_dossierFichier, Guid.NewGuid().ToString("N") + "_" + OpenFileDialog1.SafeFileName);
                         try
                         {
                             File.Copy(sourceFile, destFile, true);
