@@ -33,6 +33,7 @@ namespace ComptaMat
         lesFonctions _getFonct = new lesFonctions();
         string codeModif = "";
         string msgManip = "";
+        bool _manipOk = false;
         int _decimal = 2;
         string _where = "";
         string _wher1 = "";
@@ -118,6 +119,7 @@ namespace ComptaMat
 
         public void ManipBenef(string laManip)
         {
+            _manipOk = false;
             try
             {
                 //Manip BDD
@@ -310,6 +312,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(_sqlString, Conn, _transact);
                 cd_manip.ExecuteNonQuery();
                 _transact.Commit();
+                _manipOk = true;
                 Conn.Close();
                 //rafraichissement des données au grid si ajout ou suppression
                 if (laManip != "U")
@@ -736,6 +739,7 @@ namespace ComptaMat
                         if (_rsp == MessageBoxResult.Yes)
                         {
                             ManipBenef("U");
+                            if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                             MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Information);
                             btEnregistrer.IsEnabled = false;
                         }
@@ -751,6 +755,7 @@ namespace ComptaMat
                             if (!string.IsNullOrEmpty(tbCodeBenef.Text) && !string.IsNullOrEmpty(tbNomBenef.Text))
                             {
                                 ManipBenef("I");
+                                if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                                 myNav.MoveCurrentToLast();
                                 dgIndex = dgListe.Items.Count - 1;
                                 dgListe.SelectedIndex = dgIndex;

@@ -62,6 +62,7 @@ namespace ComptaMat
 
         // variable concerna message de manipulation
         string msgManip = "";
+        bool _manipOk = false;
 
         // variable pour la précision decimal
         int _decimal = 2;
@@ -216,6 +217,7 @@ namespace ComptaMat
         /// <param name="laManip"></param>
         public void ManipFournis(string laManip)
         {
+            _manipOk = false;
             // variable contenant la chaine de requete
             string _req = "";
 
@@ -402,6 +404,7 @@ namespace ComptaMat
 
                 // Faire appliquer la modification  *** Engagement de la transaction
                 this._transact.Commit();
+                _manipOk = true;
 
                 // fermer just la connexion
                 Conn.Close();
@@ -910,6 +913,7 @@ namespace ComptaMat
                         {
                             //appelle du sous programme
                             ManipFournis("U");
+                            if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                             // affichage d'un message en cas de modification effectué
                             MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Information);
 
@@ -932,6 +936,7 @@ namespace ComptaMat
                             {
                                 //appelle du sous programme
                                 ManipFournis("I");
+                                if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error); return; }
 
                                 // deplacement du compteur
                                 myNav.MoveCurrentToLast();

@@ -277,6 +277,7 @@ namespace ComptaMat
                     if (result == MessageBoxResult.Yes)
                     {
                         ManipMatiere("U");
+                        if (!this.manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                         MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Information);
                         btEnregistrer.IsEnabled = false;
                     }

@@ -30,6 +30,7 @@ namespace ComptaMat
         // variables de manipulation
         string codeModif = "";
         string msgManip = "";
+        bool manipOk = false;
         #endregion
 
         /// <summary>
@@ -84,6 +85,7 @@ namespace ComptaMat
         /// </summary>
         public void ManipNomancla(string laManip)
         {
+            this.manipOk = false;
             string _req = "";
             string _LibelleNomancla = "'" + tbLibelleNomancla.Text.Replace("'", "''") + "'";
             try
@@ -109,6 +111,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(_req, Conn, this._transact);
                 cd_manip.ExecuteNonQuery();
                 this._transact.Commit();
+                this.manipOk = true;
                 Conn.Close();
 
                 if (laManip != "U")
@@ -166,6 +169,7 @@ namespace ComptaMat
             if (MessageBox.Show(_question, _titre, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 ManipNomancla(codeModif);
+                if (!this.manipOk) { MessageBox.Show(msgManip, _titre, MessageBoxButton.OK, MessageBoxImage.Error); return; }
                 if (codeModif == "I") myNav.MoveCurrentToLast();
                 MessageBox.Show(msgManip, _titre, MessageBoxButton.OK, MessageBoxImage.Information);
                 btEnregistrer.IsEnabled = false;

@@ -28,6 +28,7 @@ namespace ComptaMat
         // variables de manipulation
         string codeModif = "";
         string msgManip = "";
+        bool manipOk = false;
         #endregion
 
         /// <summary>
@@ -76,6 +77,7 @@ namespace ComptaMat
         /// </summary>
         public void ManipPV(string laManip)
         {
+            this.manipOk = false;
             string _req = "";
             string _NumPV = "'" + tbNumPV.Text.Replace("'", "''") + "'";
             string _DatePV = dpDatePV.Text;
@@ -104,6 +106,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(_req, Conn, this._transact);
                 cd_manip.ExecuteNonQuery();
                 this._transact.Commit();
+                this.manipOk = true;
                 Conn.Close();
 
                 if (laManip == "I")
@@ -159,6 +162,7 @@ namespace ComptaMat
             if (MessageBox.Show(_question, _titre, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 ManipPV(codeModif);
+                if (!this.manipOk) { MessageBox.Show(msgManip, _titre, MessageBoxButton.OK, MessageBoxImage.Error); return; }
                 if (codeModif == "I") myNav.MoveCurrentToLast();
                 tbNumPV.IsReadOnly = true;
                 MessageBox.Show(msgManip, _titre, MessageBoxButton.OK, MessageBoxImage.Information);

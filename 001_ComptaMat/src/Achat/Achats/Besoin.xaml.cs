@@ -61,6 +61,7 @@ namespace ComptaMat
         int dgIndex = -1;
         System.ComponentModel.ICollectionView myNav;
         string codeModif = "", msgManip = "";
+        bool _manipOk = false;
         //Variable du moteur
         string _drNum = "";
         //variable pour les generation de documents
@@ -201,6 +202,7 @@ namespace ComptaMat
         /// <param name="laManip">I = insertion; U = modification; D = suppression</param>
         public void ManipBesoin(string laManip)
         {
+            _manipOk = false;
             try
             {
                 Conn.ConnectionString = StrConn;
@@ -436,6 +438,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(sql, Conn, _transact);
                 cd_manip.ExecuteNonQuery();
                 _transact.Commit();//Validation transaction
+                _manipOk = true;
                 Conn.Close();
                 if (varsGlobe._TamponCode.Count() > 0 && codeModif == "I")
                 {
@@ -1081,6 +1084,7 @@ namespace ComptaMat
                         if (x == MessageBoxResult.Yes)
                         {
                             ManipBesoin("U");
+                            if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                             btEnregistrer.IsEnabled = false;
                             dgListe.IsEnabled = true;
                             codeModif = "";
@@ -1099,6 +1103,7 @@ namespace ComptaMat
                                 !string.IsNullOrEmpty(dpDateBesoin.Text) && itmDetBesoin.Children.Count > 0)
                             {
                                 ManipBesoin("I");
+                                if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                                 myNav.MoveCurrentToLast();
                                 dgIndex = dgListe.Items.Count - 1;
                                 dgListe.SelectedIndex = dgIndex;

@@ -45,6 +45,7 @@ namespace ComptaMat
         int dgIndex = -1, dgIndexBis;
         string _dossierFichier = ConnexionDATA._dirPath + "\\dossierFichier\\SignFiles";
         string codeModif = "", msgManip = "", _drNum = "";
+        bool _manipOk = false;
         int _decimal = 2;
         string _deviz = "F CFA";
         lesFonctions _getFonct = new lesFonctions();
@@ -186,6 +187,7 @@ namespace ComptaMat
         }
         public void ManipEntree(string laManip)
         {
+            _manipOk = false;
             try
             {
                 Conn.ConnectionString = StrConn;
@@ -601,6 +603,7 @@ namespace ComptaMat
                 cd_manip = new OleDbCommand(_requete, Conn, _transact);
                 cd_manip.ExecuteNonQuery();
                 _transact.Commit();
+                _manipOk = true;
                 Conn.Close();
                 codeModif = "";
                 ChargerEntree();
@@ -1426,6 +1429,7 @@ namespace ComptaMat
                         if (SoitRep == MessageBoxResult.Yes)
                         {
                             ManipEntree("U");
+                            if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                             btEnregistrer.IsEnabled = false;
                             dgListe.IsEnabled = true;
                             codeModif = "";
@@ -1443,6 +1447,7 @@ namespace ComptaMat
                             if (!string.IsNullOrEmpty(tbNumEntree.Text) && !string.IsNullOrEmpty(cbNumPV.Text) && !string.IsNullOrEmpty(tbRefArrivage.Text) && !string.IsNullOrEmpty(cbNomFournis.Text) && !string.IsNullOrEmpty(dpDateArivEntree.Text) && !string.IsNullOrEmpty(dpDateEntree.Text) && itmDetEntree.Children.Count > 0)
                             {
                                 ManipEntree("I");
+                                if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error); return; }
                                 myNav.MoveCurrentToLast();
                                 dgIndex = dgListe.Items.Count - 1;
                                 dgListe.SelectedIndex = dgIndex;

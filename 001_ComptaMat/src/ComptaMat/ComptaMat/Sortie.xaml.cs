@@ -41,6 +41,7 @@ namespace ComptaMat
         private int dgIndex = -1;
         private int dgIndexBis;
         private String codeModif = "", msgManip = "", _drNum = "";
+        private Boolean _manipOk = false;
 
         private double _montTotalHT;
         private double _montItemHT;
@@ -182,6 +183,7 @@ namespace ComptaMat
 
         public void ManipSortie(String laManip)
         {
+            _manipOk = false;
             try
             {
                 Conn.ConnectionString = StrConn;
@@ -684,6 +686,7 @@ namespace ComptaMat
                 cd_manip.ExecuteNonQuery();
 
                 _transact.Commit();
+                _manipOk = true;
                 Conn.Close();
 
                 if (laManip != "D")
@@ -1557,7 +1560,7 @@ namespace ComptaMat
                         MessageBoxResult result = MessageBox.Show(str, "Compta Mat : Modification", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (result == System.Windows.MessageBoxResult.Yes)
                         {
-                            ManipSortie("U"); btEnregistrer.IsEnabled = false; dgListe.IsEnabled = true; codeModif = "";
+                            ManipSortie("U"); if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Error); return; } btEnregistrer.IsEnabled = false; dgListe.IsEnabled = true; codeModif = "";
                             myNav.MoveCurrentToPosition(dgIndexBis);
                             MessageBox.Show(msgManip, "Compta Mat : Modification", MessageBoxButton.OK, MessageBoxImage.Information);
                         }
@@ -1572,6 +1575,7 @@ namespace ComptaMat
                             if (!String.IsNullOrEmpty(tbNumSortie.Text) && !String.IsNullOrEmpty(cbTypeOp.Text) && !String.IsNullOrEmpty(cbNomBenef.Text) && !String.IsNullOrEmpty(dpDateSortie.Text) && itmDetSortie.Children.Count > 0)
                             {
                                 ManipSortie("I");
+                                if (!_manipOk) { MessageBox.Show(msgManip, "Compta Mat : Ajout", MessageBoxButton.OK, MessageBoxImage.Error); return; }
 
                                 myNav.MoveCurrentToLast();
                                 dgIndex = dgListe.Items.Count - 1; dgListe.SelectedIndex = dgIndex;
