@@ -264,7 +264,7 @@ namespace ComptaMat
                         {
                             wpItem = Child as WrapPanel;
                             cbDesignation = wpItem.Children[1] as ComboBox;
-                            if (!string.IsNullOrEmpty(cbDesignation.Text))
+                            if (!string.IsNullOrEmpty(cbDesignation.Text) && wpItem.Height != 0)
                             {
                                 tbReference = wpItem.Children[2] as TextBox;
                                 tbPrixUnitaire = wpItem.Children[3] as TextBox;
@@ -359,6 +359,7 @@ namespace ComptaMat
 										break;
 									}
 								}
+                                if (!_linenotExiste && wpItem.Height == 0) continue;
                                 if (_linenotExiste)
                                 {
                                     if (x30 != "0")

@@ -336,7 +336,7 @@ namespace ComptaMat
                         {
                             wpItem = item as WrapPanel;
                             tbCodeMat = wpItem.Children[11] as TextBox;
-                            if (!string.IsNullOrEmpty(tbCodeMat.Text))
+                            if (!string.IsNullOrEmpty(tbCodeMat.Text) && wpItem.Height != 0)
                             {
                                 cbDesignation = wpItem.Children[1] as ComboBox;
                                 tbReference = wpItem.Children[2] as TextBox;
@@ -503,6 +503,7 @@ namespace ComptaMat
                                         break;
                                     }
                                 }
+                                if (!isNouvLig && wpItem.Height == 0) continue;
                                 _varQTCmd = double.Parse(_QTCmd, CultureInfo.InvariantCulture) - double.Parse(_anc_QTCmd, CultureInfo.InvariantCulture);
                                 if (isNouvLig)
                                 {

@@ -360,7 +360,7 @@ namespace ComptaMat
                         {
                             wpItem = item as WrapPanel;
                             tbCodeMat = wpItem.Children[11] as TextBox;
-                            if (!String.IsNullOrEmpty(tbCodeMat.Text))
+                            if (!String.IsNullOrEmpty(tbCodeMat.Text) && wpItem.Height != 0)
                             {
                                 cbDesignation = wpItem.Children[1] as ComboBox;
                                 
@@ -564,6 +564,7 @@ namespace ComptaMat
                                 }
                                 
 
+                                if (!isSortieExiste && wpItem.Height == 0) continue;
                                 _varQTCmd = double.Parse(_QTCmd, System.Globalization.CultureInfo.InvariantCulture) - double.Parse(_anc_QTCmd, System.Globalization.CultureInfo.InvariantCulture);
 
                                 if (isSortieExiste)
