@@ -662,7 +662,7 @@ namespace ComptaMat
                     }
                     else if (_NomColone.ToLower().Contains("remise") || _NomColone.ToLower().Contains("dure") || _NomColone.ToLower().Contains("delai") || _NomColone.ToLower().Contains("reclam") || _NomColone.ToLower().Contains("taxe"))
                     {
-                        _valeur = _valeur.Replace(",", ".");
+                        _valeur = NombreSql(_valeur.Replace(",", "."));
                         _OP = "=";
                     }
                     else

@@ -875,7 +875,7 @@ namespace ComptaMat
                     }
                     else if(_SoitCdv.ToLower().Contains("remise") || _SoitCdv.ToLower().Contains("dure") || _SoitCdv.ToLower().Contains("delai") || _SoitCdv.ToLower().Contains("reclam") || _SoitCdv.ToLower().Contains("taxe"))
                     {
-                        _SoitVal = _SoitVal.Replace(",",".");
+                        _SoitVal = NombreSql(_SoitVal.Replace(",","."));
                         _SoitComp = "=";
                     }
                     else

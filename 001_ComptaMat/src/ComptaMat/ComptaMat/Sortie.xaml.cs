@@ -930,7 +930,7 @@ namespace ComptaMat
                     }
                     else if (_filtrV2.ToLower().Contains("remise") || _filtrV2.ToLower().Contains("dure") || _filtrV2.ToLower().Contains("delai") || _filtrV2.ToLower().Contains("reclam") || _filtrV2.ToLower().Contains("taxe"))
                     {
-                        _filtrV1 = _filtrV1.Replace(",", ".");
+                        _filtrV1 = double.Parse(_filtrV1.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
                         _op = "=";
                     }
                     else

@@ -1188,7 +1188,7 @@ namespace ComptaMat
                     else if (nomV.ToLower().Contains("remise") || nomV.ToLower().Contains("dure") || nomV.ToLower().Contains("delai") 
                                 || nomV.ToLower().Contains("reclam") || nomV.ToLower().Contains("taxe"))
                     {
-                        _valFiltre = _valFiltre.Replace(",", ".");
+                        _valFiltre = NumSql(_valFiltre.Replace(",", "."));
                         _operator = "=";
                     }
                     else
