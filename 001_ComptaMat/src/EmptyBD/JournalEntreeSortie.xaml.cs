@@ -562,9 +562,9 @@ namespace ComptaMat
                     foreach (var _lchoix in lstb_choix.SelectedItems) { _leschpRap += lstb_choix.Items.IndexOf(_lchoix); _leschpRap += _ic == (_lmx - 1) ? "" : "-"; _ic++; }
                     Conn.ConnectionString = StrConn;
                     string _cmd = "";
-                    Conn.Open();
                     try
                     {
+                        Conn.Open();
                         _cmd = "insert into tb_Rapport values(?, ?, ?, ?, ?);";
                         cd_manip = new OleDbCommand(_cmd, Conn);
                         cd_manip.Parameters.AddWithValue("@NomRapport", cbSavedSelect.Text.Replace("'", ""));

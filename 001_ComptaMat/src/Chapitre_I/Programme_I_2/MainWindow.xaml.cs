@@ -427,10 +427,10 @@ namespace ComptaMat
                     Conn.ConnectionString = StrConn;
                     {
                         string msg = "";
-                        Conn.Open();
 
                         try
                         {
+                            Conn.Open();
                             msg = "insert into tb_Rapport values(?, ?, ?, ?, 'ben');";
                             cd_manip = new OleDbCommand(msg, Conn);
                             cd_manip.Parameters.AddWithValue("@NomRapport", cbSavedSelect.Text.Replace("'", ""));

@@ -463,10 +463,10 @@ namespace ComptaMat
 
                     Conn.ConnectionString = StrConn;
                     string str = "";
-                    Conn.Open();
                     
                     try
                     {
+                        Conn.Open();
                         str = "insert into tb_Rapport values(?, ?, ?, ?, 'mouv');";
                         cd_manip = new OleDbCommand(str, Conn);
                         cd_manip.Parameters.AddWithValue("@nom", cbSavedSelect.Text.Replace("'", ""));
