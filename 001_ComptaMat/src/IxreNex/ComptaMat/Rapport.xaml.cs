@@ -35,10 +35,10 @@ namespace ComptaMat
                 int _lignesPages = 35;
                 int nbPage = 0, _page = 0;
 
-                int[] nbLignes = new int[100];
+                int[] nbLignes = new int[Math.Max(100, nbElements + 1)];
                 int _nbEnregistrements = 50;
 
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < nbLignes.Length; i++)
                 {
                     if (i == 0)
                     {
