@@ -627,7 +627,7 @@ namespace ComptaMat
                     string _valeur = tbValeurFiltre.Text.ToUpper().Replace("'", "''");
                     string _NomColone = _colone == "Numéro" ? "NumBesoin"
                     : _colone == "Statut" ? "StatutBesoin"
-                    : _colone == "Date Besoin" ? "Format(DateBesoin, 'dd/mm/yyyy')"
+                    : _colone == "Date Besoin" ? "DateValue(DateBesoin)"
                     : _colone == "Emis par" ? "EmisPAR"
                     : _colone == "Bénéficiaire" ? "CodeBenef"
                     : _colone == "Résultat" ? "ResulatBesoin"

@@ -851,7 +851,7 @@ namespace ComptaMat
                     _where = "";
 
                     string _SoitVal = tbValeurFiltre.Text.ToUpper().Replace("'", "''");
-                    string _SoitCdv = _SoitVar == "Numéro" ? "NumEntree" : _SoitVar == "Ref PV" ? "NumPV" : _SoitVar == "Date entree" ? "Format(DateEntree, 'dd/mm/yyyy')" : _SoitVar == "Date arrivage" ? "Format(DateArivEntree, 'dd/mm/yyyy')" : _SoitVar == "Fournisseur" ? "CodeFournis" : _SoitVar == "Conditions" ? "CondiPaieFournis" : _SoitVar == "Ref arrivage" ? "RefArrivage" : _SoitVar == "Valeur" ? "TotalHT" : _SoitVar == "Mois" ? "Periode" : _SoitVar == "Trimestre" ? "Trimestre" : _SoitVar == "Semestre" ? "Semestre" : _SoitVar == "Exercice" ? "Exercice" : _SoitVar == "Creé Par" ? "EntAjouterPar" : _SoitVar == "Modifié Par" ? "EntModifierPar" : "NumEntree";
+                    string _SoitCdv = _SoitVar == "Numéro" ? "NumEntree" : _SoitVar == "Ref PV" ? "NumPV" : _SoitVar == "Date entree" ? "DateValue(DateEntree)" : _SoitVar == "Date arrivage" ? "DateValue(DateArivEntree)" : _SoitVar == "Fournisseur" ? "CodeFournis" : _SoitVar == "Conditions" ? "CondiPaieFournis" : _SoitVar == "Ref arrivage" ? "RefArrivage" : _SoitVar == "Valeur" ? "TotalHT" : _SoitVar == "Mois" ? "Periode" : _SoitVar == "Trimestre" ? "Trimestre" : _SoitVar == "Semestre" ? "Semestre" : _SoitVar == "Exercice" ? "Exercice" : _SoitVar == "Creé Par" ? "EntAjouterPar" : _SoitVar == "Modifié Par" ? "EntModifierPar" : "NumEntree";
                     string _SoitDebut = _SoitVal;
                     string _SoitComp = "=";
                     _SoitVal = _SoitVal.Replace("=", "").Replace("<", "").Replace(">", "");

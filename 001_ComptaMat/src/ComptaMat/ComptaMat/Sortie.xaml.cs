@@ -908,7 +908,7 @@ namespace ComptaMat
 
                     //on initialise les signes
                     String _filtrV2 = _crit == "Numéro" ? "NumSortie" : _crit == "Operation" ? "TypeOp" :
-                        _crit == "Date sortie" ? "Format(DateSortie, 'dd/mm/yyyy')" : _crit == "Date livraison" ? "Format(DateLivSortie, 'dd/mm/yyyy')" : _crit == "Bénéficiaire" ? "CodeBenef" :
+                        _crit == "Date sortie" ? "DateValue(DateSortie)" : _crit == "Date livraison" ? "Format(DateLivSortie, 'dd/mm/yyyy')" : _crit == "Bénéficiaire" ? "CodeBenef" :
                         _crit == "Conditions paie" ? "CondiPaieBenef" : _crit == "Délai paie" ? "DelaiPaieBenef" : _crit == "Justicatif" ? "NumBonCMD" :
                         _crit == "Emetteur" ? "EmetteurBonCMD" : _crit == "Valeur" ? "TotalHT" : _crit == "Mois" ? "Periode" :
                         _crit == "Trimestre" ? "Trimestre" : _crit == "Semestre" ? "Semestre" : _crit == "Exercice" ? "Exercice" :

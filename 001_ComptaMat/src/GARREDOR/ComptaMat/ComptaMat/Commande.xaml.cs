@@ -1151,7 +1151,7 @@ namespace ComptaMat
                     string _valFiltre = tbValeurFiltre.Text.ToUpper().Replace("'","''");
                     string nomV = varFiltre == "Numéro" ? "NumBonCMD" :
                                 varFiltre == "Ref Besoin" ? "NumBesoin" :
-                                varFiltre == "Date Bon CMD" ? "Format(DateBonCMD, 'dd/mm/yyyy')" :
+                                varFiltre == "Date Bon CMD" ? "DateValue(DateBonCMD)" :
                                 varFiltre == "Date arrivage" ? "Format(DateArivBonCMD, 'dd/mm/yyyy')" :
                                 varFiltre == "Fournisseur" ? "CodeFournis" :                                 
                                 varFiltre == "Conditions" ? "CondiPaieBonCMD" :
