@@ -44,7 +44,7 @@ namespace ComptaMat
         TextBox tbPrixUnitaire;
         TextBox tbQuantite;
         TextBox tbMotif;
-        TextBox tbBenefinal;
+        TextBox tbBenefFinalLigne;
         TextBox tbQTAccord;
         TextBox tbObservMat;
         TextBox tbMotant;
@@ -79,7 +79,7 @@ namespace ComptaMat
         string _PrixUnitaire = "";
         string _QTDemad = "";
         string _Motif = "";
-        string _Benefinal = "";
+        string _BenefFinalLigne = "";
         string _QTAccordee = "";
         string _ObservMat = "";
         string _Motant = "";
@@ -208,43 +208,43 @@ namespace ComptaMat
                 Conn.ConnectionString = StrConn;
                 Conn.Open();
                 _transact = Conn.BeginTransaction();
-                string sql = "", x2 = "'" + tbNumBesoin.Text.Replace("'", "''") + "'";
+                string sql = "", _NumBesoin = "'" + tbNumBesoin.Text.Replace("'", "''") + "'";
                 if (laManip == "D")//Suppression d'enregistcrement
                 {
-                    sql = "delete from tb_LigneBesoin where NumBesoin =" + x2;
+                    sql = "delete from tb_LigneBesoin where NumBesoin =" + _NumBesoin;
                     cd_manip = new OleDbCommand(sql, Conn, _transact);
                     cd_manip.ExecuteNonQuery();
-                    sql = "delete from tb_Besoin where NumBesoin =" + x2;
+                    sql = "delete from tb_Besoin where NumBesoin =" + _NumBesoin;
                     msgManip = "Suppression des données effectuée avec succès!!!";
                 }
                 else
                 {//Insertion ou modification d'enregistrement
                     //Debut préparation des données à enregistrer
                     //Champs de la table tb_Besoin
-                    string x3 = dpDateBesoin.Text;
-                    x3 = string.IsNullOrEmpty(x3) ? "null" : "'" + x3.Replace("'", "''") + "'";
+                    string _DateBesoin = dpDateBesoin.Text;
+                    _DateBesoin = string.IsNullOrEmpty(_DateBesoin) ? "null" : "'" + _DateBesoin.Replace("'", "''") + "'";
                     cbEmisPAR.Text = string.IsNullOrEmpty(cbEmisPAR.Text) ? lesPrivlege._nomUser : cbEmisPAR.Text;
-                    string x4 = "'" + cbEmisPAR.Text.Replace("'", "''") + "'";
+                    string _EmisPAR = "'" + cbEmisPAR.Text.Replace("'", "''") + "'";
                     cbStatutBesoin.Text = string.IsNullOrEmpty(cbStatutBesoin.Text) ? "Encours..." : cbStatutBesoin.Text;
-                    string x5 = "'" + cbStatutBesoin.Text.Replace("'", "''") + "'";
-                    string x6 = "'" + tbResulatBesoin.Text.Replace("'", "''") + "'";
-                    string x7 = "'" + cbNomBenef.Text.Replace("'", "''") + "'";
-                    string x8 = "'" + cbCodeBenef.Text.Replace("'", "''") + "'";
-                    string x9 = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
-                    string x10 = "'" + tbObsChefBeneficiare.Text.Replace("'", "''") + "'";
-                    string x11 = "'" + tbObsGestionnaire.Text.Replace("'", "''") + "'";
-                    string x12 = "'" + tbObsOrdonnateur.Text.Replace("'", "''") + "'";
-                    string x13 = "'" + tbCachet1.Text.Replace("'", "''") + "'";
-                    string x14 = "'" + tbCachet2.Text.Replace("'", "''") + "'";
-                    string x15 = "'" + tbCachet3.Text.Replace("'", "''") + "'";
-                    string x16 = "''";
-                    string x17 = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "'";
-                    string x18 = dpDateBesoin.SelectedDate.Value.Month > 6 ? "S2" : "S1";
-                    x18 = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + x18 + "'";
-                    string x19 = dpDateBesoin.SelectedDate.Value.Month > 9 ? "T4" : dpDateBesoin.SelectedDate.Value.Month > 6 ? "T3" : dpDateBesoin.SelectedDate.Value.Month > 3 ? "T2" : "T1";
-                    x19 = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + x19 + "'";
-                    string x20 = dpDateBesoin.SelectedDate.Value.Month > 9 ? dpDateBesoin.SelectedDate.Value.Month.ToString() : "0" + dpDateBesoin.SelectedDate.Value.Month;
-                    x20 = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + x20 + "'";
+                    string _StatutBesoin = "'" + cbStatutBesoin.Text.Replace("'", "''") + "'";
+                    string _ResulatBesoin = "'" + tbResulatBesoin.Text.Replace("'", "''") + "'";
+                    string _NomBenef = "'" + cbNomBenef.Text.Replace("'", "''") + "'";
+                    string _CodeBenef = "'" + cbCodeBenef.Text.Replace("'", "''") + "'";
+                    string _BenefFinal = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
+                    string _ObsChefBeneficiare = "'" + tbObsChefBeneficiare.Text.Replace("'", "''") + "'";
+                    string _ObsGestionnaire = "'" + tbObsGestionnaire.Text.Replace("'", "''") + "'";
+                    string _ObsOrdonnateur = "'" + tbObsOrdonnateur.Text.Replace("'", "''") + "'";
+                    string _Cachet1 = "'" + tbCachet1.Text.Replace("'", "''") + "'";
+                    string _Cachet2 = "'" + tbCachet2.Text.Replace("'", "''") + "'";
+                    string _Cachet3 = "'" + tbCachet3.Text.Replace("'", "''") + "'";
+                    string _Priorite = "''";
+                    string _Exercice = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "'";
+                    string _Semestre = dpDateBesoin.SelectedDate.Value.Month > 6 ? "S2" : "S1";
+                    _Semestre = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + _Semestre + "'";
+                    string _Trimestre = dpDateBesoin.SelectedDate.Value.Month > 9 ? "T4" : dpDateBesoin.SelectedDate.Value.Month > 6 ? "T3" : dpDateBesoin.SelectedDate.Value.Month > 3 ? "T2" : "T1";
+                    _Trimestre = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + _Trimestre + "'";
+                    string _Periode = dpDateBesoin.SelectedDate.Value.Month > 9 ? dpDateBesoin.SelectedDate.Value.Month.ToString() : "0" + dpDateBesoin.SelectedDate.Value.Month;
+                    _Periode = "'" + dpDateBesoin.SelectedDate.Value.Year.ToString() + "-" + _Periode + "'";
                     //champs supplémentaires dans le cas des expressions de besoins produit
                     string _SpMarche = "'" + tbMarche.Text.Replace("'", "''") + "'";
                     string _SpBudget = "'" + tbBudget.Text.Replace("'", "''") + "'";
@@ -254,8 +254,8 @@ namespace ComptaMat
                     _SpDteLimite = string.IsNullOrEmpty(_SpDteLimite) ? "null" : "'" + _SpDteLimite.Replace("'", "''") + "'";
                     //Champs de la table ligne besoin
                     string _codeDateMod = lesPrivlege._nomUser + ", le " + DateTime.Now;
-                    string x22 = "'" + _codeDateMod.Replace("'", "''") + "'";
-                    string x23 = "'" + _codeDateMod.Replace("'", "''") + "'";
+                    string _BesAjouterPar = "'" + _codeDateMod.Replace("'", "''") + "'";
+                    string _BesModifierPar = "'" + _codeDateMod.Replace("'", "''") + "'";
                     //Fin préparation des données à enregistrer
 
                     if (laManip == "I")
@@ -270,7 +270,7 @@ namespace ComptaMat
                                 tbPrixUnitaire = wpItem.Children[3] as TextBox;
                                 tbQuantite = wpItem.Children[4] as TextBox;
                                 tbMotif = wpItem.Children[5] as TextBox;
-                                tbBenefinal = wpItem.Children[6] as TextBox;
+                                tbBenefFinalLigne = wpItem.Children[6] as TextBox;
                                 tbQTAccord = wpItem.Children[7] as TextBox;
                                 tbObservMat = wpItem.Children[8] as TextBox;
                                 tbMotant = wpItem.Children[9] as TextBox;
@@ -278,39 +278,39 @@ namespace ComptaMat
                                 tbCodeMat = wpItem.Children[11] as TextBox;
                                 _NumControle = tbNumControle.Text;
                                 _CodeMat = "'" + tbCodeMat.Text.Replace("'", "''") + "'";
-                                string x24 = "'" + tbReference.Text.Replace("'", "''") + "'";
+                                string _RefMat = "'" + tbReference.Text.Replace("'", "''") + "'";
                                 var query1 = mesMatiere.AsEnumerable().Where(_inf => _inf.Field<string>("CodeMat") == tbCodeMat.Text);
-                                string x25 = "'" + query1.ElementAt(0)["ClasseMat"].ToString().Replace("'", "''") + "'";
-                                string x26 = "'" + query1.ElementAt(0)["CatgMat"].ToString().Replace("'", "''") + "'";
-                                string x27 = "'" + query1.ElementAt(0)["SousCatgMat"].ToString().Replace("'", "''") + "'";
-                                string x28 = "'" + cbDesignation.Text.Replace("'", "''") + "'";
-                                string x29 = "0";
-                                string x30 = NombreSql(tbQuantite.Text.Replace(" ", "").Replace(",", "."));
-                                string x31 = x30;
-                                string x32 = "'" + tbMotif.Text.Replace("'", "''") + "'";
-                                x9 = !string.IsNullOrEmpty(tbBenefinal.Text) ? tbBenefinal.Text : tbBenefFinal.Text;
-                                x9 = "'" + x9.Replace("'", "''") + "'";
+                                string _ClasseMat = "'" + query1.ElementAt(0)["ClasseMat"].ToString().Replace("'", "''") + "'";
+                                string _CatgMat = "'" + query1.ElementAt(0)["CatgMat"].ToString().Replace("'", "''") + "'";
+                                string _SousCatgMat = "'" + query1.ElementAt(0)["SousCatgMat"].ToString().Replace("'", "''") + "'";
+                                string _DescripMat = "'" + cbDesignation.Text.Replace("'", "''") + "'";
+                                string _QTMinCmdMat = "0";
+                                string _QTACmdMat = NombreSql(tbQuantite.Text.Replace(" ", "").Replace(",", "."));
+                                string _QTMaxCmdMat = _QTACmdMat;
+                                string _MotifBesoin = "'" + tbMotif.Text.Replace("'", "''") + "'";
+                                _BenefFinal = !string.IsNullOrEmpty(tbBenefFinalLigne.Text) ? tbBenefFinalLigne.Text : tbBenefFinal.Text;
+                                _BenefFinal = "'" + _BenefFinal.Replace("'", "''") + "'";
                                 _QTAccordee = NombreSql(tbQTAccord.Text.Replace(" ", "").Replace(",", "."));
-                                string x33 = "''";
-                                string x34 = "'" + tbObservMat.Text.Replace("'", "''") + "'";
+                                string _DecisionLigne = "''";
+                                string _ObservationLigne = "'" + tbObservMat.Text.Replace("'", "''") + "'";
                                 //Insertion des données d'une ligne du besoin
                                 sql = "insert into tb_LigneBesoin (NumBesoin, CodeBenef, CodeMat, RefMat, ClasseMat, CatgMat, SousCatgMat, DescripMat, QTMinCmdMat, QTACmdMat, QTMaxCmdMat, MotifBesoin, BenefFinal, QTAccordee, DecisionLigne, ObservationLigne) values (" 
-                                    + x2 + ", " 
-                                    + x8 + ", " 
+                                    + _NumBesoin + ", " 
+                                    + _CodeBenef + ", " 
                                     + _CodeMat + ", " 
-                                    + x24 + ", " + x25 + ", " + x26 + ", " + x27 + ", " + x28 + ", " 
-                                    + x29 + ", " + x30 + ", " + x31 + ", " + x32 + ", " + x9 + ", " 
-                                    + _QTAccordee + ", " + x33 + ", " + x34 + ") ";
+                                    + _RefMat + ", " + _ClasseMat + ", " + _CatgMat + ", " + _SousCatgMat + ", " + _DescripMat + ", " 
+                                    + _QTMinCmdMat + ", " + _QTACmdMat + ", " + _QTMaxCmdMat + ", " + _MotifBesoin + ", " + _BenefFinal + ", " 
+                                    + _QTAccordee + ", " + _DecisionLigne + ", " + _ObservationLigne + ") ";
                                 cd_manip = new OleDbCommand(sql, Conn, _transact);
                                 cd_manip.ExecuteNonQuery();
                             }
                         }
-                        x9 = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
+                        _BenefFinal = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
                         sql = "insert into tb_Besoin (NumBesoin, DateBesoin, EmisPAR, StatutBesoin, ResulatBesoin, NomBenef, CodeBenef, BenefFinal, " + 
                             "ObsChefBeneficiare, ObsGestionnaire, ObsOrdonnateur, Cachet1, Cachet2, Cachet3, Priorite, Exercice, Semestre, Trimestre, Periode, BesAjouterPar ) values (" 
-                            + x2 + ", " + x3 + ", " + x4 + ", " + x5 + ", " + x6 + ", " + x7 + ", " + x8 + ", " + x9 + ", " 
-                            + x10 + ", " + x11 + ", " + x12 + ", " + x13 + ", " + x14 + ", " + x15 + ", " + x16 + ", " 
-                            + x17 + ", " + x18 + ", " + x19 + ", " + x20 + ", " + x22 + ") ";
+                            + _NumBesoin + ", " + _DateBesoin + ", " + _EmisPAR + ", " + _StatutBesoin + ", " + _ResulatBesoin + ", " + _NomBenef + ", " + _CodeBenef + ", " + _BenefFinal + ", " 
+                            + _ObsChefBeneficiare + ", " + _ObsGestionnaire + ", " + _ObsOrdonnateur + ", " + _Cachet1 + ", " + _Cachet2 + ", " + _Cachet3 + ", " + _Priorite + ", " 
+                            + _Exercice + ", " + _Semestre + ", " + _Trimestre + ", " + _Periode + ", " + _BesAjouterPar + ") ";
                         msgManip = "Ajout des données effectué avec succès!!!";
                     }
                     else
@@ -327,7 +327,7 @@ namespace ComptaMat
                                 tbPrixUnitaire = wpItem.Children[3] as TextBox;
                                 tbQuantite = wpItem.Children[4] as TextBox;
                                 tbMotif = wpItem.Children[5] as TextBox;
-                                tbBenefinal = wpItem.Children[6] as TextBox;
+                                tbBenefFinalLigne = wpItem.Children[6] as TextBox;
                                 tbQTAccord = wpItem.Children[7] as TextBox;
                                 tbObservMat = wpItem.Children[8] as TextBox;
                                 tbMotant = wpItem.Children[9] as TextBox;
@@ -335,21 +335,21 @@ namespace ComptaMat
                                 tbCodeMat = wpItem.Children[11] as TextBox;
                                 _NumControle = tbNumControle.Text;
                                 _CodeMat = "'" + tbCodeMat.Text.Replace("'", "''") + "'";
-                                string x24 = "'" + tbReference.Text.Replace("'", "''") + "'";
+                                string _RefMat = "'" + tbReference.Text.Replace("'", "''") + "'";
                                 var query1 = mesMatiere.AsEnumerable().Where(_inf => _inf.Field<string>("CodeMat") == tbCodeMat.Text);
-                                string x25 = "'" + query1.ElementAt(0)["ClasseMat"].ToString().Replace("'", "''") + "'";
-                                string x26 = "'" + query1.ElementAt(0)["CatgMat"].ToString().Replace("'", "''") + "'";
-                                string x27 = "'" + query1.ElementAt(0)["SousCatgMat"].ToString().Replace("'", "''") + "'";
-                                string x28 = "'" + cbDesignation.Text.Replace("'", "''") + "'";
-                                string x29 = "0";
-                                string x30 = NombreSql(tbQuantite.Text.Replace(" ", "").Replace(",", "."));
-                                string x31 = x30;
-                                string x32 = "'" + tbMotif.Text.Replace("'", "''") + "'";
-                                x9 = !string.IsNullOrEmpty(tbBenefinal.Text) ? tbBenefinal.Text : tbBenefFinal.Text;
-                                x9 = "'" + x9.Replace("'", "''") + "'";
+                                string _ClasseMat = "'" + query1.ElementAt(0)["ClasseMat"].ToString().Replace("'", "''") + "'";
+                                string _CatgMat = "'" + query1.ElementAt(0)["CatgMat"].ToString().Replace("'", "''") + "'";
+                                string _SousCatgMat = "'" + query1.ElementAt(0)["SousCatgMat"].ToString().Replace("'", "''") + "'";
+                                string _DescripMat = "'" + cbDesignation.Text.Replace("'", "''") + "'";
+                                string _QTMinCmdMat = "0";
+                                string _QTACmdMat = NombreSql(tbQuantite.Text.Replace(" ", "").Replace(",", "."));
+                                string _QTMaxCmdMat = _QTACmdMat;
+                                string _MotifBesoin = "'" + tbMotif.Text.Replace("'", "''") + "'";
+                                _BenefFinal = !string.IsNullOrEmpty(tbBenefFinalLigne.Text) ? tbBenefFinalLigne.Text : tbBenefFinal.Text;
+                                _BenefFinal = "'" + _BenefFinal.Replace("'", "''") + "'";
                                 _QTAccordee = NombreSql(tbQTAccord.Text.Replace(" ", "").Replace(",", "."));
-                                string x33 = "''";
-                                string x34 = "'" + tbObservMat.Text.Replace("'", "''") + "'";
+                                string _DecisionLigne = "''";
+                                string _ObservationLigne = "'" + tbObservMat.Text.Replace("'", "''") + "'";
                                 // Insertion ou Modification selon le cas de ligne besoin
                                 _linenotExiste = false;
                                 foreach (DataRow dRow in query.AsEnumerable().ToList())
@@ -362,25 +362,25 @@ namespace ComptaMat
                                 if (!_linenotExiste && wpItem.Height == 0) continue;
                                 if (_linenotExiste)
                                 {
-                                    if (x30 != "0")
+                                    if (_QTACmdMat != "0")
                                     {
                                         //Update
                                         sql = "update tb_LigneBesoin set " + 
-                                            " CodeBenef =" + x8 + 
+                                            " CodeBenef =" + _CodeBenef + 
                                             ", CodeMat =" + _CodeMat + 
-                                            ", RefMat =" + x24 + 
-                                            ", ClasseMat =" + x25 + 
-                                            ", CatgMat =" + x26 + 
-                                            ", SousCatgMat =" + x27 + 
-                                            ", DescripMat =" + x28 + 
-                                            ", QTMinCmdMat =" + x29 +
-                                            ", QTACmdMat =" + x30 + 
-                                            ", QTMaxCmdMat =" + x31 +
-                                            ", MotifBesoin =" + x32 + 
-                                            ", BenefFinal =" + x9 + 
+                                            ", RefMat =" + _RefMat + 
+                                            ", ClasseMat =" + _ClasseMat + 
+                                            ", CatgMat =" + _CatgMat + 
+                                            ", SousCatgMat =" + _SousCatgMat + 
+                                            ", DescripMat =" + _DescripMat + 
+                                            ", QTMinCmdMat =" + _QTMinCmdMat +
+                                            ", QTACmdMat =" + _QTACmdMat + 
+                                            ", QTMaxCmdMat =" + _QTMaxCmdMat +
+                                            ", MotifBesoin =" + _MotifBesoin + 
+                                            ", BenefFinal =" + _BenefFinal + 
                                             ", QTAccordee =" + _QTAccordee + 
-                                            ", DecisionLigne =" + x33 +
-                                            ", ObservationLigne =" + x34 + 
+                                            ", DecisionLigne =" + _DecisionLigne +
+                                            ", ObservationLigne =" + _ObservationLigne + 
                                             " where NumControle =" + NombreSql(_NumControle);
                                     }
                                     else
@@ -395,44 +395,44 @@ namespace ComptaMat
                                     //New line
                                     sql = "insert into tb_LigneBesoin (NumBesoin, CodeBenef, CodeMat, RefMat, ClasseMat, CatgMat, SousCatgMat, DescripMat, " + 
                                         "QTMinCmdMat, QTACmdMat, QTMaxCmdMat, MotifBesoin, BenefFinal, QTAccordee, DecisionLigne, ObservationLigne) values (" 
-                                        + x2 + ", " 
-                                        + x8 + ", " 
-                                        + _CodeMat + ", " + x24 + ", " + x25 + ", " 
-                                        + x26 + ", " + x27 + ", " + x28 + ", " + x29 + ", " 
-                                        + x30 + ", " + x31 + ", " + x32 + ", " + x9 + ", " 
-                                        + _QTAccordee + ", " + x33 + ", " + x34 + ") ";
+                                        + _NumBesoin + ", " 
+                                        + _CodeBenef + ", " 
+                                        + _CodeMat + ", " + _RefMat + ", " + _ClasseMat + ", " 
+                                        + _CatgMat + ", " + _SousCatgMat + ", " + _DescripMat + ", " + _QTMinCmdMat + ", " 
+                                        + _QTACmdMat + ", " + _QTMaxCmdMat + ", " + _MotifBesoin + ", " + _BenefFinal + ", " 
+                                        + _QTAccordee + ", " + _DecisionLigne + ", " + _ObservationLigne + ") ";
                                 }
                                 cd_manip = new OleDbCommand(sql, Conn, _transact);
                                 cd_manip.ExecuteNonQuery();
                             }
                         }
-                        x9 = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
+                        _BenefFinal = "'" + tbBenefFinal.Text.Replace("'", "''") + "'";
                         sql = "update tb_Besoin set " + 
-                            " DateBesoin =" + x3 + 
-                            ", EmisPAR =" + x4 + 
-                            ", StatutBesoin =" + x5 + 
-                            ", ResulatBesoin =" + x6 + 
-                            ", NomBenef =" + x7 + 
-                            ", CodeBenef =" + x8 + 
-                            ", BenefFinal =" + x9 + 
-                            ", ObsChefBeneficiare =" + x10 + 
-                            ", ObsGestionnaire =" + x11 + 
-                            ", ObsOrdonnateur =" + x12 + 
-                            ", Cachet1 =" + x13 + 
-                            ", Cachet2 =" + x14 + 
-                            ", Cachet3 =" + x15 + 
-                            ", Priorite =" + x16 + 
-                            ", Exercice =" + x17 + 
-                            ", Semestre =" + x18 + 
-                            ", Trimestre =" + x19 +
-                            ", Periode =" + x20 +
+                            " DateBesoin =" + _DateBesoin + 
+                            ", EmisPAR =" + _EmisPAR + 
+                            ", StatutBesoin =" + _StatutBesoin + 
+                            ", ResulatBesoin =" + _ResulatBesoin + 
+                            ", NomBenef =" + _NomBenef + 
+                            ", CodeBenef =" + _CodeBenef + 
+                            ", BenefFinal =" + _BenefFinal + 
+                            ", ObsChefBeneficiare =" + _ObsChefBeneficiare + 
+                            ", ObsGestionnaire =" + _ObsGestionnaire + 
+                            ", ObsOrdonnateur =" + _ObsOrdonnateur + 
+                            ", Cachet1 =" + _Cachet1 + 
+                            ", Cachet2 =" + _Cachet2 + 
+                            ", Cachet3 =" + _Cachet3 + 
+                            ", Priorite =" + _Priorite + 
+                            ", Exercice =" + _Exercice + 
+                            ", Semestre =" + _Semestre + 
+                            ", Trimestre =" + _Trimestre +
+                            ", Periode =" + _Periode +
                             ", Marche =" + _SpMarche +
                             ", Budget =" + _SpBudget +
                             ", Financement =" + _SpFinancement +
                             ", Instruction =" + _SpInstruction +
                             ", DateLimite =" + _SpDteLimite +
-                            ", BesModifierPar =" + x23 + 
-                            " where NumBesoin =" + x2;
+                            ", BesModifierPar =" + _BesModifierPar + 
+                            " where NumBesoin =" + _NumBesoin;
                         msgManip = "Mise à jour des données effectuée avec succès!!!";
                     }
                 }
@@ -474,13 +474,13 @@ namespace ComptaMat
                         _PrixUnitaire = "0";
                         _QTDemad = dRow["QTACmdMat"].ToString();
                         _Motif = dRow["MotifBesoin"].ToString();
-                        _Benefinal = dRow["BenefFinal"].ToString();
+                        _BenefFinalLigne = dRow["BenefFinal"].ToString();
                         _QTAccordee = dRow["QTAccordee"].ToString();
                         _ObservMat = dRow["ObservationLigne"].ToString();
                         _Motant = "0";
                         _NumControle = dRow["NumControle"].ToString();
                         _CodeMat = dRow["CodeMat"].ToString();
-                        string[] lesData = { _ordre.ToString(), _Designation, _Reference, _PrixUnitaire, _QTDemad, _Motif, _Benefinal, _QTAccordee, _ObservMat, _Motant, _NumControle, _CodeMat };
+                        string[] lesData = { _ordre.ToString(), _Designation, _Reference, _PrixUnitaire, _QTDemad, _Motif, _BenefFinalLigne, _QTAccordee, _ObservMat, _Motant, _NumControle, _CodeMat };
                         AjoutLigneOperation(_ordre, lesData);
                         _ordre++;
                     }
@@ -502,7 +502,7 @@ namespace ComptaMat
                 Double w_FPrixUnitaire = 0;
                 Double w_FQuantite = lbQTCmdMat.Width;
                 Double w_Motif = lbMtfBesiontMat.Width;
-                Double w_Benefinal = lbBebefFinalMat.Width;
+                Double w_BenefFinalLigne = lbBebefFinalMat.Width;
                 Double w_QTAccord = lbQTAccorMat.Width;
                 Double w_ObservMat = lbObsBesionMat.Width;
                 Double w_Motant = 0;
@@ -558,14 +558,14 @@ namespace ComptaMat
                 tbMotif.PreviewKeyUp += new System.Windows.Input.KeyEventHandler(wpQtRemz_PreviewKeyUp);
                 tbMotif.TextWrapping = TextWrapping.Wrap;
                 tbMotif.Text = lesData[5]; wpItem.Children.Add(tbMotif);
-                tbBenefinal = new TextBox();
-                tbBenefinal.Name = "tbBenefinal" + nItm; tbBenefinal.Width = w_Benefinal;
-                tbBenefinal.BorderBrush = Brushes.LightGray; tbBenefinal.VerticalContentAlignment = VerticalAlignment.Center;
-                tbBenefinal.Background = Brushes.Transparent; tbBenefinal.BorderThickness = new Thickness(0, 0, 1, 1); tbBenefinal.MaxHeight = 60;
-                tbBenefinal.LostFocus += new RoutedEventHandler(tbPrixQuantRemizMat_LostFocus);
-                tbBenefinal.PreviewKeyUp += new System.Windows.Input.KeyEventHandler(wpQtRemz_PreviewKeyUp);
-                tbBenefinal.TextWrapping = TextWrapping.Wrap;
-                tbBenefinal.Text = lesData[6]; wpItem.Children.Add(tbBenefinal);
+                tbBenefFinalLigne = new TextBox();
+                tbBenefFinalLigne.Name = "tbBenefFinalLigne" + nItm; tbBenefFinalLigne.Width = w_BenefFinalLigne;
+                tbBenefFinalLigne.BorderBrush = Brushes.LightGray; tbBenefFinalLigne.VerticalContentAlignment = VerticalAlignment.Center;
+                tbBenefFinalLigne.Background = Brushes.Transparent; tbBenefFinalLigne.BorderThickness = new Thickness(0, 0, 1, 1); tbBenefFinalLigne.MaxHeight = 60;
+                tbBenefFinalLigne.LostFocus += new RoutedEventHandler(tbPrixQuantRemizMat_LostFocus);
+                tbBenefFinalLigne.PreviewKeyUp += new System.Windows.Input.KeyEventHandler(wpQtRemz_PreviewKeyUp);
+                tbBenefFinalLigne.TextWrapping = TextWrapping.Wrap;
+                tbBenefFinalLigne.Text = lesData[6]; wpItem.Children.Add(tbBenefFinalLigne);
                 tbQTAccord = new TextBox();
                 tbQTAccord.Name = "tbQTAccord" + nItm; tbQTAccord.Width = w_QTAccord;
                 tbQTAccord.BorderBrush = Brushes.LightGray;
@@ -948,14 +948,14 @@ namespace ComptaMat
                         _PrixUnitaire = varsGlobe._TamponPrix[i];
                         _QTDemad = varsGlobe._TamponAppr[i];
                         _Motif = "Approvisionnement";
-                        _Benefinal = "";
+                        _BenefFinalLigne = "";
                         _QTAccordee = varsGlobe._TamponAppr[i];
                         _ObservMat = "";
                         _Motant = "0";
                         _NumControle = "";
                         _CodeMat = varsGlobe._TamponCode[i];
                         i++;
-                        string[] lesData = { i.ToString(), _Designation, _Reference, _PrixUnitaire, _QTDemad, _Motif, _Benefinal, _QTAccordee, _ObservMat, _Motant, _NumControle, _CodeMat };
+                        string[] lesData = { i.ToString(), _Designation, _Reference, _PrixUnitaire, _QTDemad, _Motif, _BenefFinalLigne, _QTAccordee, _ObservMat, _Motant, _NumControle, _CodeMat };
                         AjoutLigneOperation(i, lesData);
                     }
                 }
