@@ -848,16 +848,16 @@ namespace ComptaMat
         {
             try
             {
-                string n0 = _numOrdre > 99 ? _numOrdre.ToString() : _numOrdre > 9 ? "0" + _numOrdre : "00" + _numOrdre;
+                string _ordre = _numOrdre > 99 ? _numOrdre.ToString() : _numOrdre > 9 ? "0" + _numOrdre : "00" + _numOrdre;
                 wpItem = new WrapPanel();
-                wpItem.Name = "itm"+n0;
+                wpItem.Name = "itm"+_ordre;
                 wpItem.Background = _numOrdre % 2 == 0 ? lbTotalHT.Background : Brushes.Transparent;
                 wpItem.GotFocus += new RoutedEventHandler(wpItem_GotFocus);
                 wpItem.LostFocus += new RoutedEventHandler(wpItem_LostFocus);
                 wpItem.PreviewKeyUp += new KeyEventHandler(wpItem2_PreviewKeyUp);
 
                 tbNumOrdre = new TextBox();
-                tbNumOrdre.Name = "tbNumLigne"+n0;
+                tbNumOrdre.Name = "tbNumLigne"+_ordre;
                 tbNumOrdre.Width = 30;
                 tbNumOrdre.BorderBrush = Brushes.LightGray;
                 tbNumOrdre.HorizontalContentAlignment = HorizontalAlignment.Right;
@@ -866,11 +866,11 @@ namespace ComptaMat
                 tbNumOrdre.BorderThickness = new Thickness(1, 0, 1, 1);
                 tbNumOrdre.MaxHeight = 60;
                 tbNumOrdre.IsReadOnly = true;
-                tbNumOrdre.Text = n0;
+                tbNumOrdre.Text = _ordre;
                 wpItem.Children.Add(tbNumOrdre);
 
                 tbSoumissio = new TextBox();
-                tbSoumissio.Name = "tbSoumissio"+n0;
+                tbSoumissio.Name = "tbSoumissio"+_ordre;
                 tbSoumissio.Width = lbSoumissio.Width;
                 tbSoumissio.BorderBrush = Brushes.LightGray;
                 tbSoumissio.HorizontalContentAlignment = lbSoumissio.HorizontalContentAlignment;
@@ -884,7 +884,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbSoumissio);
 
                 tbCoutVal = new TextBox();
-                tbCoutVal.Name = "tbCoutVal"+n0;
+                tbCoutVal.Name = "tbCoutVal"+_ordre;
                 tbCoutVal.Width = lbCoutVal.Width;
                 tbCoutVal.BorderBrush = Brushes.LightGray;
                 tbCoutVal.HorizontalContentAlignment = lbCoutVal.HorizontalContentAlignment;
@@ -899,7 +899,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbCoutVal);
                 
                 tbCoutNot = new TextBox();
-                tbCoutNot.Name = "tbCoutNot"+n0;
+                tbCoutNot.Name = "tbCoutNot"+_ordre;
                 tbCoutNot.Width = lbCoutNot.Width;
                 tbCoutNot.BorderBrush = Brushes.LightGray;
                 tbCoutNot.HorizontalContentAlignment = lbCoutNot.HorizontalContentAlignment;
@@ -912,7 +912,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbCoutNot);
 
                 tbFonctVal = new TextBox();
-                tbFonctVal.Name = "tbFonctVal"+n0;
+                tbFonctVal.Name = "tbFonctVal"+_ordre;
                 tbFonctVal.Width = lbFonctVal.Width;
                 tbFonctVal.BorderBrush = Brushes.LightGray;
                 tbFonctVal.HorizontalContentAlignment = lbFonctVal.HorizontalContentAlignment;
@@ -925,7 +925,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbFonctVal);
 
                 tbFonctNot = new TextBox();
-                tbFonctNot.Name = "tbFonctNot"+n0;
+                tbFonctNot.Name = "tbFonctNot"+_ordre;
                 tbFonctNot.Width = lbFonctNot.Width;
                 tbFonctNot.BorderBrush = Brushes.LightGray;
                 tbFonctNot.HorizontalContentAlignment = lbFonctNot.HorizontalContentAlignment;
@@ -938,7 +938,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbFonctNot);
 
                 tbCapaciteVal = new TextBox();
-                tbCapaciteVal.Name = "tbCapaciteVal"+n0;
+                tbCapaciteVal.Name = "tbCapaciteVal"+_ordre;
                 tbCapaciteVal.Width = lbCapaciteVal.Width;
                 tbCapaciteVal.BorderBrush = Brushes.LightGray;
                 tbCapaciteVal.HorizontalContentAlignment = lbCapaciteVal.HorizontalContentAlignment;
@@ -951,7 +951,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbCapaciteVal);
 
                 tbCapaciteNot = new TextBox();
-                tbCapaciteNot.Name = "tbCapaciteNot"+n0;
+                tbCapaciteNot.Name = "tbCapaciteNot"+_ordre;
                 tbCapaciteNot.Width = lbCapaciteNot.Width;
                 tbCapaciteNot.BorderBrush = Brushes.LightGray;
                 tbCapaciteNot.HorizontalContentAlignment = lbCapaciteNot.HorizontalContentAlignment;
@@ -964,7 +964,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbCapaciteNot);
 
                 tbDelaiVal = new TextBox();
-                tbDelaiVal.Name = "tbDelaiVal"+n0;
+                tbDelaiVal.Name = "tbDelaiVal"+_ordre;
                 tbDelaiVal.Width = lbDelaiVal.Width;
                 tbDelaiVal.BorderBrush = Brushes.LightGray;
                 tbDelaiVal.HorizontalContentAlignment = lbDelaiVal.HorizontalContentAlignment;
@@ -977,7 +977,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbDelaiVal);
 
                 tbDelaiNot = new TextBox();
-                tbDelaiNot.Name = "tbDelaiNot"+n0;
+                tbDelaiNot.Name = "tbDelaiNot"+_ordre;
                 tbDelaiNot.Width = lbDelaiNot.Width;
                 tbDelaiNot.BorderBrush = Brushes.LightGray;
                 tbDelaiNot.HorizontalContentAlignment = lbDelaiNot.HorizontalContentAlignment;
@@ -990,7 +990,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbDelaiNot);
 
                 tbGarantieVal = new TextBox();
-                tbGarantieVal.Name = "tbGarantieVal"+n0;
+                tbGarantieVal.Name = "tbGarantieVal"+_ordre;
                 tbGarantieVal.Width = lbGarantieVal.Width;
                 tbGarantieVal.BorderBrush = Brushes.LightGray;
                 tbGarantieVal.HorizontalContentAlignment = lbGarantieVal.HorizontalContentAlignment;
@@ -1003,7 +1003,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbGarantieVal);
 
                 tbGarantieNot = new TextBox();
-                tbGarantieNot.Name = "tbGarantieNot"+n0;
+                tbGarantieNot.Name = "tbGarantieNot"+_ordre;
                 tbGarantieNot.Width = lbGarantieNot.Width;
                 tbGarantieNot.BorderBrush = Brushes.LightGray;
                 tbGarantieNot.HorizontalContentAlignment = lbGarantieNot.HorizontalContentAlignment;
@@ -1016,7 +1016,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbGarantieNot);
 
                 tbSAVVal = new TextBox();
-                tbSAVVal.Name = "tbSAVVal"+n0;
+                tbSAVVal.Name = "tbSAVVal"+_ordre;
                 tbSAVVal.Width = lbSAVVal.Width;
                 tbSAVVal.BorderBrush = Brushes.LightGray;
                 tbSAVVal.HorizontalContentAlignment = lbSAVVal.HorizontalContentAlignment;
@@ -1029,7 +1029,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbSAVVal);
 
                 tbSAVNot = new TextBox();
-                tbSAVNot.Name = "tbSAVNot"+n0;
+                tbSAVNot.Name = "tbSAVNot"+_ordre;
                 tbSAVNot.Width = lbSAVNot.Width;
                 tbSAVNot.BorderBrush = Brushes.LightGray;
                 tbSAVNot.HorizontalContentAlignment = lbSAVNot.HorizontalContentAlignment;
@@ -1042,7 +1042,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbSAVNot);
 
                 tbSolvNot = new TextBox();
-                tbSolvNot.Name = "tbSolvNot"+n0;
+                tbSolvNot.Name = "tbSolvNot"+_ordre;
                 tbSolvNot.Width = lbSolvNot.Width;
                 tbSolvNot.BorderBrush = Brushes.LightGray;
                 tbSolvNot.HorizontalContentAlignment = lbSolvNot.HorizontalContentAlignment;
@@ -1055,7 +1055,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbSolvNot);
 
                 tbFiscNot = new TextBox();
-                tbFiscNot.Name = "tbFiscNot"+n0;
+                tbFiscNot.Name = "tbFiscNot"+_ordre;
                 tbFiscNot.Width = lbFiscNot.Width;
                 tbFiscNot.BorderBrush = Brushes.LightGray;
                 tbFiscNot.HorizontalContentAlignment = lbFiscNot.HorizontalContentAlignment;
@@ -1069,7 +1069,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbFiscNot);
 
                 tbEvalFinale = new TextBox();
-                tbEvalFinale.Name = "tbEvalFinale"+n0;
+                tbEvalFinale.Name = "tbEvalFinale"+_ordre;
                 tbEvalFinale.Width = lbEvalFinale.Width;
                 tbEvalFinale.BorderBrush = Brushes.LightGray;
                 tbEvalFinale.HorizontalContentAlignment = lbEvalFinale.HorizontalContentAlignment;
@@ -1083,7 +1083,7 @@ namespace ComptaMat
                 wpItem.Children.Add(tbEvalFinale);
 
                 tbDocLien = new TextBox();
-                tbDocLien.Name = "tbDocLien"+n0;
+                tbDocLien.Name = "tbDocLien"+_ordre;
                 tbDocLien.Width = 0;
                 tbDocLien.Text = lesData[17];
                 wpItem.Children.Add(tbDocLien);
@@ -1119,7 +1119,7 @@ namespace ComptaMat
                 wpItem.Children.Add(brDocLien);
 
                 tbNumControle2 = new TextBox();
-                tbNumControle2.Name = "tbNumControleMat" + n0;
+                tbNumControle2.Name = "tbNumControleMat" + _ordre;
                 tbNumControle2.Width = 0;
                 tbNumControle2.Text = lesData[18];
                 wpItem.Children.Add(tbNumControle2);
