@@ -21,7 +21,7 @@ namespace ComptaMat
         {
             // le mot de passe tel que Parametrage l'enregistre
             string _thePasseWord = tbPasseWord.Password;
-            if (_thePasseWord.Length < 30) { _thePasseWord = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(System.Text.ASCIIEncoding.Default.GetBytes(_thePasseWord))).Replace("-", ""); }
+            _thePasseWord = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(System.Text.ASCIIEncoding.Default.GetBytes(_thePasseWord))).Replace("-", "");
             lesUsers _user = new lesUsers();
             _user.ChargerLeUser(tbLoginUtilisateur.Text, _thePasseWord);
             if (_user._userExist > 0 && ChargerParametres())

@@ -172,7 +172,7 @@ namespace ComptaMat
                 {
                     string _NomUtilisateur = tbNomUtilisateur.Text, _PrenomUtilisateur = tbPrenomUtilisateur.Text, _LoginUtilisateur = tbLoginUtilisateur.Text;
                     string _thePasseWord = !string.IsNullOrEmpty(tbPasseWord.Password.ToString()) ? tbPasseWord.Password.ToString() : !string.IsNullOrEmpty(tbthePasseWord.Text) ? tbthePasseWord.Text : "CHANGE_ME";
-                    if (_thePasseWord.Length < 30) { md5 = new MD5CryptoServiceProvider(); originalBytes = System.Text.ASCIIEncoding.Default.GetBytes(_thePasseWord); encodedBytes = md5.ComputeHash(originalBytes); _thePasseWord = BitConverter.ToString(encodedBytes).Replace("-", ""); }
+                    if (!string.IsNullOrEmpty(tbPasseWord.Password.ToString()) || _thePasseWord.Length < 30) { md5 = new MD5CryptoServiceProvider(); originalBytes = System.Text.ASCIIEncoding.Default.GetBytes(_thePasseWord); encodedBytes = md5.ComputeHash(originalBytes); _thePasseWord = BitConverter.ToString(encodedBytes).Replace("-", ""); }
                     string NomUtilisateur = _NomUtilisateur, PrenomUtilisateur = _PrenomUtilisateur, LoginUtilisateur = _LoginUtilisateur, thePasseWord = _thePasseWord;
                     string isAccesConf = ckbisAccesConf.IsChecked == true ? "1" : "0", isAccesPriv = ckbisAccesPriv.IsChecked == true ? "1" : "0", isAccesAjout = ckbisAccesAjout.IsChecked == true ? "1" : "0",
                         isAccesModif = ckbisAccesModif.IsChecked == true ? "1" : "0", isAccesEntre = ckbisAccesEntre.IsChecked == true ? "1" : "0", isAccesSortie = ckbisAccesSortie.IsChecked == true ? "1" : "0",
