@@ -585,6 +585,7 @@ namespace ComptaMat
                             tBx5.Name = "_entete4L" + z;
                             tBx5.Text = sumTot.ToString(lesFonction.format(sumTot.ToString(), preDecim));
                             totQte = totQte + sumTot;
+                            totQteProg = totQteProg + double.Parse((wPanel.Children[8] as TextBox).Text);
                             
                             tBx5.Width = lblEntete4.Width;
                             tBx5.BorderBrush = lblGray.Background;
