@@ -283,6 +283,7 @@ namespace ComptaMat
                     if (isItmExist)
                     {
                         tbReference = (TextBox)wpItem.Children[2];
+                        bool isMemeMat = tbReference.Text == rq.ElementAt(0)["RefMat"].ToString();
                         tbReference.Text = rq.ElementAt(0)["RefMat"].ToString();
                         tbReference.IsReadOnly = true;
 
@@ -296,7 +297,7 @@ namespace ComptaMat
                         isPrixReviz = true;
                         isRmizNonApp = false;
                         tbPrixUnitaire = (TextBox)wpItem.Children[3];
-                        tbPrixUnitaire.Text = (isPrixReviz && !string.IsNullOrEmpty(tbPrixUnitaire.Text)) ? tbPrixUnitaire.Text : rq.ElementAt(0)["ValVente"].ToString();
+                        tbPrixUnitaire.Text = (isPrixReviz && isMemeMat && !string.IsNullOrEmpty(tbPrixUnitaire.Text)) ? tbPrixUnitaire.Text : rq.ElementAt(0)["ValVente"].ToString();
                         tbPrixUnitaire.IsReadOnly = isPrixReviz ? false : true;
                         _qtMaxDispo = double.Parse(rq.ElementAt(0)["StockTotalMat"].ToString());//max dispo
                         //-------------
