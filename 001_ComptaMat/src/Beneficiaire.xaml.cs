@@ -57,6 +57,7 @@ namespace ComptaMat
             {
                 string _Query = "select * from tb_Beneficiaire order by CodeBenef";
                 string _Query1 = "select * from tb_Sortie order by DateSortie";
+                string _Query2 = "select * from tb_Sortie where isSolde = false order by DateSortie";
                 //connecte à la base de donnée
                 Conn.ConnectionString = StrConn;
                 Conn.Open();
@@ -68,6 +69,9 @@ namespace ComptaMat
                 MyAdapter.SelectCommand = new OleDbCommand(_Query1, Conn);
                 MyAdapter.Fill(dsBenef, "tb_Sortie");
                 mesSorti = dsBenef.Tables["tb_Sortie"];
+                MyAdapter.SelectCommand = new OleDbCommand(_Query2, Conn);
+                MyAdapter.Fill(dsBenef, "tb_Creance");
+                mesCrean = dsBenef.Tables["tb_Creance"];
                 Conn.Close();
 
                 //-----Lie les données au Grid
